@@ -6,7 +6,6 @@ using SmartLocalization;
 using System.Collections.Generic;
 using MiniJSON;
 using models;
-using networkModels;
 
 public class MultiGameManager : MonoBehaviour, IListener {
 

@@ -1,0 +1,73 @@
+// Stand-in for Unity's built-in components and assets: sprites, renderers, audio, 2D physics, camera.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Sprite : Object { internal Sprite(string n) { _name = n; } }
+	public class AudioClip : Object { internal AudioClip(string n) { _name = n; } }
+
+	public class SpriteRenderer : Behaviour
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public int sortingOrder;
+		public string sortingLayerName = "Default";
+	}
+
+	/// <summary>Records its state only; nothing is heard.</summary>
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1;
+		public bool loop, mute, playOnAwake = true;
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = clip != null;
+		public void Stop() => isPlaying = false;
+	}
+
+	public class Rigidbody2D : Component { public bool isKinematic; }
+
+	public class BoxCollider2D : Behaviour
+	{
+		public Vector2 size = new Vector2(1, 1);
+		public Vector2 offset;
+
+		internal bool Holds(Vector2 p)
+		{
+			Transform t = transform;
+			Vector3 l = t.InverseTransformPoint(new Vector3(p.x, p.y, t.position.z));
+			return System.Math.Abs(l.x - offset.x) <= size.x / 2 && System.Math.Abs(l.y - offset.y) <= size.y / 2;
+		}
+	}
+
+	public struct LayerMask
+	{
+		public int value;
+		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+		public static implicit operator int(LayerMask m) => m.value;
+	}
+
+	public struct RaycastHit2D
+	{
+		public BoxCollider2D collider { get; internal set; }
+		public Transform transform => collider?.transform;
+	}
+
+	public static class Physics2D
+	{
+		/// <summary>With a zero direction this is a point query: every enabled box collider on an active object holding the point.</summary>
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
+		{
+			var hits = new List<RaycastHit2D>();
+			foreach (BoxCollider2D c in Engine.Hit(origin)) hits.Add(new RaycastHit2D { collider = c });
+			return hits.ToArray();
+		}
+	}
+
+	/// <summary>The camera maps screen to world 1:1.</summary>
+	public class Camera : Behaviour
+	{
+		public static Camera main { get; } = new Camera();
+		public Vector3 ScreenToWorldPoint(Vector3 p) => p;
+	}
+}

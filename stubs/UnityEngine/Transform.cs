@@ -1,0 +1,99 @@
+// Stand-in for Unity's Transform and RectTransform: a parent/child hierarchy with translation, rotation and scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform parentT;
+		internal readonly List<Transform> children = new List<Transform>();
+		Vector3 lpos, lscale = Vector3.one;
+		Quaternion lrot = Quaternion.identity;
+
+		internal Transform() { }
+
+		public Vector3 localPosition { get => lpos; set => lpos = value; }
+		public Quaternion localRotation { get => lrot; set => lrot = value.Normalized(); }
+		public Vector3 localScale { get => lscale; set => lscale = value; }
+
+		public Vector3 position
+		{
+			get => parentT == null ? lpos : parentT.TransformPoint(lpos);
+			set => lpos = parentT == null ? value : parentT.InverseTransformPoint(value);
+		}
+		public Quaternion rotation
+		{
+			get => parentT == null ? lrot : parentT.rotation * lrot;
+			set => lrot = (parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value).Normalized();
+		}
+		public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
+		public Vector3 eulerAngles => rotation.eulerAngles;
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 v = lpos + lrot * Vector3.Scale(lscale, p);
+			return parentT == null ? v : parentT.TransformPoint(v);
+		}
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 v = parentT == null ? p : parentT.InverseTransformPoint(p);
+			v = Quaternion.Inverse(lrot) * (v - lpos);
+			static float D(float a, float s) => s == 0 ? 0 : a / s;
+			return new Vector3(D(v.x, lscale.x), D(v.y, lscale.y), D(v.z, lscale.z));
+		}
+
+		public Transform parent { get => parentT; set => SetParent(value, true); }
+		public void SetParent(Transform p) => SetParent(p, true);
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (p == parentT) return;
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			bool was = go.activeInHierarchy;
+			parentT?.children.Remove(this);
+			parentT = p;
+			p?.children.Add(this);
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				static float D(float a, float s) => s == 0 ? 0 : a / s;
+				lscale = new Vector3(D(ws.x, ps.x), D(ws.y, ps.y), D(ws.z, ps.z));
+			}
+			Engine.ActiveChanged(go, was);
+		}
+
+		public int childCount => children.Count;
+		public Transform GetChild(int index) => children[index];
+		/// <summary>A direct child by name (or a path "a/b"); inactive ones included.</summary>
+		public Transform Find(string n)
+		{
+			Transform t = this;
+			foreach (string part in n.Split('/'))
+			{
+				Transform hit = null;
+				foreach (Transform c in t.children) if (!c.destroyed && c.go._name == part) { hit = c; break; }
+				if (hit == null) return null;
+				t = hit;
+			}
+			return t;
+		}
+		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+
+		public void Rotate(Vector3 eulers) => localRotation = lrot * Quaternion.Euler(eulers);
+		public void Translate(float x, float y, float z, Space relativeTo)
+		{
+			var v = new Vector3(x, y, z);
+			position += relativeTo == Space.World ? v : rotation * v;
+		}
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+	}
+}
