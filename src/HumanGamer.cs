@@ -135,6 +135,8 @@ public class HumanGamer : Gamer, IListener
                         GameManager.Events.AddListener(EVENT_TYPE.KARO_TIKLANDI, this);
                         showGuess();
                     }
+                    else if (isDisconnected && masa.thisGamer.GetComponent<Gamer>().pishtiPlayer.GamerNo == GameManager.Settings.masterClientNo)
+                        autoGuess(UnityEngine.Random.Range(0, 2));
                     break;
                 case 6:
                     siraBende = false;
@@ -188,7 +190,7 @@ public class HumanGamer : Gamer, IListener
                     {
                         siraBende = false;
                         slider.SetActive(false);
-                        Hamle = 3;  
+                        if (hamle == 5) autoGuess(1); else Hamle = 3;
                         return;
                     }
                 }
@@ -229,6 +231,17 @@ public class HumanGamer : Gamer, IListener
             karoBehavior.guess = i;
             x += 1.7f;
         }
+    }
+
+    // A guess made without a tile: the local player's time ran out, or the seat of a player who left.
+    private void autoGuess(int guess)
+    {
+        foreach (Transform child in trans)
+            if (child.tag.Equals("Karo")) Destroy(child.gameObject);
+        GameManager.Events.RemoveEvent(EVENT_TYPE.KARO_TIKLANDI);
+        setGuess(guess);
+        Invoke("makeGuess", 1.0f);
+        Hamle = 6;
     }
 
     private int cardBul(int cardNo)

@@ -31,6 +31,7 @@ public class PasswordChange : ScreenManager {
 		gameObject.transform.Find("CancelButton").transform.Find("Text").gameObject.GetComponent<Text>().text = languageManager.GetTextValue("UpdatePasswordMessage4");
 	
 		userId = GameManager.Settings.UserId;
+		UserId.GetComponent<Text>().text = userId;
 
 	}
 

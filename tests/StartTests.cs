@@ -28,38 +28,40 @@ public class StartTests : IDisposable
 		File.Delete(prefs);
 	}
 
-	/// <summary>The active component T on the object whose path ends with name.</summary>
-	public static T Get<T>(string name) where T : Component =>
+	/// <summary>The first active component T (on the object whose path ends with name).</summary>
+	public static T Get<T>(string name = "") where T : Component =>
 		Runner.Active().Where(o => o.path.EndsWith(name)).Select(o => o.go.GetComponent<T>()).FirstOrDefault(c => c != null);
 
 	[Fact]
 	public void MainMenuPlaysItsDemoDealToTheEndAndItsButtonsWork()
 	{
 		Runner.Boot();
-		var menu = Get<MenuManager>("MenuManager");
+		var menu = Get<MenuManager>();
 		var lm = LanguageManager.Instance;
 		Assert.Equal(lm.GetTextValue("Siralama1"), menu.ilan.transform.Find("Gunlukler").Find("GunlukBaslik").GetComponent<Text>().text);
 		Assert.Equal(lm.GetTextValue("Siralama6"), menu.ilan.transform.Find("ActiveOnlines").Find("ActiveOnlineBaslik").GetComponent<Text>().text);
 		Assert.False(menu.ilan.transform.Find("OnlinePlayers").gameObject.activeSelf); // no room server
 
-		Runner.Exec("wait 30");
-		var masa = Get<Masa>("Masa");
-		Assert.Equal(0, masa.cardDeck.Count);
-		Assert.Equal(0, masa.masaDeck.Count);
-		Assert.All(masa.gamers, g => Assert.All(g.el, Assert.Null));
+		// The demo deal: 4 table cards, three deals to four hidden computer players, each play and capture
+		// animated (about two minutes of game time). Captured cards are destroyed; nobody scores in the demo,
+		// so nobody is the last taker and the cards left on the table stay there.
+		var masa = Get<Masa>();
 		var cards = Runner.Active().Select(o => o.go.GetComponent<Card>()).Where(c => c != null).ToList();
 		Assert.Equal(52, cards.Select(c => c.CardSayi).Distinct().Count());
-		Assert.Equal(52, cards.Count);
-		// Every card ended on the pile of the gamer who collected it.
-		Assert.All(cards, c => Assert.Contains(masa.gamers, g => Vector3.Distance(c.transform.position, g.CardPosition) < 0.3f));
+		for (int t = 0; t < 200 && masa.oynamaSayisi < 52; t++) Runner.Exec("wait 1");
+		Runner.Exec("wait 5");
+		Assert.Equal((0, 52, 16), (masa.cardDeck.Count, masa.oynamaSayisi, masa.CardSayi));
+		Assert.All(masa.gamers, g => Assert.All(g.el, Assert.Null));
+		Assert.Equal(52 - masa.masaDeck.Count, cards.Count(c => c == null));
+		Assert.All(masa.masaDeck.Cast<Card>(), c => Assert.Contains(c, cards));
 
 		Assert.Equal("", Runner.Exec("click SettingsButton"));
 		Runner.Exec("wait 0.1");
 		Assert.Equal(4, GameManager.Instance.Scene);
-		Assert.NotNull(Get<Settings>("Settings"));
+		Assert.NotNull(Get<Settings>());
 		Runner.Exec("key Escape");
 		Runner.Exec("wait 0.1");
-		Assert.NotNull(Get<MenuManager>("MenuManager"));
+		Assert.NotNull(Get<MenuManager>());
 		Assert.False(Engine.QuitRequested);
 		Runner.Exec("key Escape");
 		Runner.Exec("wait 0.1");

@@ -1,9 +1,10 @@
 // Stand-in for the Photon Unity Networking (PUN) client's PhotonNetwork, talking to the room server stand-in
 // (stubs/Server/PhotonRoomServer.cs) over TCP at env PHOTON_SERVER=host:port, one JSON object per line.
 // The TCP connect is made inside ConnectUsingSettings (2 s at most); unset or unreachable: connected stays false and
-// OnFailedToConnectToPhoton(DisconnectCause) follows. A background thread only queues what arrives; state changes,
-// callbacks (Unity-message style, through Engine.SendToAll) and RPCs happen on the main thread in Engine.BetweenFrames.
-// What a connection sent after it was replaced or dropped by Disconnect is not delivered. The game version is ignored.
+// OnFailedToConnectToPhoton(DisconnectCause), then OnDisconnectedFromPhoton, follow. A background thread only queues
+// what arrives; state changes, callbacks (Unity-message style, through Engine.SendToAll) and RPCs happen on the main
+// thread in Engine.BetweenFrames. Disconnect or a new connect drops whatever is still queued (so a connect made in
+// the same frame as a Disconnect swallows its OnDisconnectedFromPhoton). The game version is ignored: one lobby for all.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -194,6 +195,7 @@ public static class PhotonNetwork
 		{
 			case "fail":
 				Engine.SendToAll("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
+				Engine.SendToAll("OnDisconnectedFromPhoton");
 				break;
 			case "disconnected":
 				Engine.SendToAll("OnDisconnectedFromPhoton");
@@ -300,7 +302,8 @@ public static class PhotonNetwork
 		}
 	}
 
-	/// <summary>Calls the [PunRPC] method of that name and arity (any access, most derived first) on each MonoBehaviour of the view's object.</summary>
+	/// <summary>Calls the [PunRPC] method of that name and arity (any access, most derived first) on each MonoBehaviour of the
+	/// view's object; an exception is printed, as the engine does for messages, and the rest go on.</summary>
 	static void Execute(PhotonView view, string method, object[] args)
 	{
 		foreach (var mb in view.GetComponents<MonoBehaviour>())
@@ -310,7 +313,7 @@ public static class PhotonNetwork
 					.FirstOrDefault(x => x.Name == method && x.IsDefined(typeof(PunRPC), true) && x.GetParameters().Length == args.Length);
 				if (mi == null) continue;
 				try { mi.Invoke(mb, args); }
-				catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+				catch (Exception e) { Console.Error.WriteLine("Exception in RPC " + t.Name + "." + method + ": " + (e.InnerException ?? e)); }
 				break;
 			}
 	}

@@ -60,7 +60,7 @@ namespace PishtiPlayer
 			return t;
 		}
 
-		/// <summary>Toggles of one ToggleGroup: turning one on turns the others off first, then calls onOn(index of it).</summary>
+		/// <summary>Toggles of one ToggleGroup (one always on): turning one on turns the others off first, then calls onOn(its index).</summary>
 		public static void Group(Action<int> onOn, params Toggle[] toggles)
 		{
 			for (int i = 0; i < toggles.Length; i++)
@@ -68,7 +68,11 @@ namespace PishtiPlayer
 				int k = i;
 				toggles[k].onValueChanged.AddListener(v =>
 				{
-					if (!v) return;
+					if (!v)
+					{
+						if (!System.Array.Exists(toggles, o => o.isOn)) toggles[k].isOn = true; // the group keeps one on
+						return;
+					}
 					foreach (var o in toggles) if (o != toggles[k]) o.isOn = false;
 					onOn(k);
 				});
@@ -82,7 +86,7 @@ namespace PishtiPlayer
 			go.AddComponent<Image>();
 			var f = go.AddComponent<InputField>();
 			Text("Text", go);
-			Text("Placeholder", go);
+			f.placeholder = Text("Placeholder", go);
 			if (onEndEdit != null) f.onEndEdit.AddListener(s => onEndEdit(s));
 			return f;
 		}

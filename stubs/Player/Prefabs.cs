@@ -64,7 +64,7 @@ namespace PishtiPlayer
 				humanGamer = Gamer("humanGamer");
 				humanGamer.tag = "Player";
 				var nc = humanGamer.transform.Find("NameCanvas").gameObject;
-				Make.Slider("Slider", nc, null, 0, -0.6f);
+				Make.Slider("Slider", nc, null, 0, -0.6f).maxValue = 10; // the turn timer counts to 10
 				Make.Text("Text", Make.Obj("Talk1", nc, 0, 1));
 				Make.Text("Text", Make.Obj("Talk2", nc, 0, 1.5f));
 				var h = humanGamer.AddComponent<HumanGamer>();

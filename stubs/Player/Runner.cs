@@ -20,7 +20,7 @@ namespace PishtiPlayer
 		const string Help = "commands: show | click NAME [N] (N: 1-based, among several) | type NAME TEXT | toggle NAME | slide NAME VALUE | tap X Y | hold X Y | key NAME (Escape, BackQuote) | wait SECONDS | quit";
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-		/// <summary>Starts afresh: everything destroyed, scene 0 built, one frame run.</summary>
+		/// <summary>Starts afresh: everything destroyed, scene 0 built (at the end of a first frame) and started (second frame).</summary>
 		public static void Boot()
 		{
 			Engine.Reset();
@@ -28,6 +28,7 @@ namespace PishtiPlayer
 			Quit = false;
 			Engine.SceneBuilder = Scenes.Build;
 			Engine.LoadScene(0);
+			Frame();
 			Frame();
 		}
 
@@ -100,6 +101,10 @@ namespace PishtiPlayer
 			{
 				return "bad arguments: " + line + "\n" + Help;
 			}
+			catch (Exception e)
+			{
+				return "Exception in " + line + ": " + e; // as Unity logs an exception in an event handler
+			}
 			return Help;
 		}
 
@@ -134,10 +139,13 @@ namespace PishtiPlayer
 		static string Show()
 		{
 			var sb = new StringBuilder();
+			// a placeholder shows only while its field is empty
+			var hide = Active().Select(o => o.go.GetComponent<InputField>()).Where(f => f != null && f.text != "").Select(f => f.placeholder).ToHashSet();
 			foreach (var (go, path) in Active())
 			{
 				var d = new StringBuilder();
 				var tx = go.GetComponent<Text>();
+				if (tx != null && hide.Contains(tx)) tx = null;
 				if (tx != null && tx.enabled && !string.IsNullOrEmpty(tx.text)) d.Append(" text=\"" + tx.text.Replace("\n", "\\n") + "\"" + Col(tx.color));
 				var im = go.GetComponent<Image>();
 				if (im != null && im.enabled && im.sprite != null) d.Append(" sprite=" + im.sprite.name + Col(im.color));
@@ -150,6 +158,8 @@ namespace PishtiPlayer
 				var sl = go.GetComponent<Slider>();
 				if (sl != null) d.Append(" slider=" + sl.value.ToString("0.##", Inv));
 				if (go.GetComponent<Button>() != null) d.Append(" button");
+				var au = go.GetComponent<AudioSource>();
+				if (au != null && au.isPlaying && au.clip != null) d.Append(" playing=" + au.clip.name + (au.mute ? " muted" : "") + " volume=" + au.volume.ToString("0.##", Inv));
 				if (go.GetComponent<Card>() != null && (sr == null || !sr.enabled)) d.Append(" card(hidden)");
 				if (d.Length == 0) continue;
 				var p = go.transform.position;

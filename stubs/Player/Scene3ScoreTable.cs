@@ -24,7 +24,6 @@ namespace PishtiPlayer
 			Make.Text("AltBaslik", back, "", 0, 150);
 			Make.Text("MessageText", back, "", 0, 120);
 			var content = Make.Obj("Content", Make.Obj("ScrollView", back));
-			content.AddComponent<RectTransform>();
 			var s = content.AddComponent<ScoreManager>();
 			s.scoreBackgroundPanel = back;
 			s.ScoreEntry = scoreEntry;

@@ -29,8 +29,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Behaviour
 	{
-		public Vector2 size = new Vector2(1, 1);
-		public Vector2 offset;
+		internal Vector2 size = new Vector2(1, 1), offset;
 
 		internal bool Holds(Vector2 p)
 		{
@@ -50,7 +49,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public BoxCollider2D collider { get; internal set; }
-		public Transform transform => collider?.transform;
 	}
 
 	public static class Physics2D

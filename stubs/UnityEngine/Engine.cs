@@ -102,8 +102,7 @@ namespace UnityEngine
 				if (!c.done && c.frame != frame && Ready(c)) Step(c);
 			}
 			Each(m => m.LateUpdate);
-			try { BetweenFrames?.Invoke(); }
-			catch (Exception e) { Console.Error.WriteLine("Exception in BetweenFrames: " + e); }
+			if (BetweenFrames != null) foreach (Delegate d in BetweenFrames.GetInvocationList()) Guard(d, (Action)d);
 			for (int i = 0; i < doomed.Count; i++)
 			{
 				var (o, at) = doomed[i];
@@ -184,6 +183,12 @@ namespace UnityEngine
 				Exception x = e is TargetInvocationException t && t.InnerException != null ? t.InnerException : e;
 				Console.Error.WriteLine("Exception in " + b.GetType().Name + "." + m.Name + ": " + x);
 			}
+		}
+
+		internal static void Guard(Delegate d, Action run)
+		{
+			try { run(); }
+			catch (Exception e) { Console.Error.WriteLine("Exception in " + d.Method.DeclaringType?.Name + "." + d.Method.Name + ": " + e); }
 		}
 
 		static void Each(Func<Messages, MethodInfo> pick)
@@ -506,18 +511,18 @@ namespace UnityEngine
 
 		/// <summary>A listener bound to an object of the cloned hierarchy (directly, or through a lambda's captured
 		/// variables) is bound to its clone, as Unity's wired (persistent) listeners are.</summary>
-		static T Rebind<T>(T d, Dictionary<Object, Object> map) where T : Delegate => (T)Rebind((Delegate)d, map);
-		static Delegate Rebind(Delegate d, Dictionary<Object, Object> map)
+		static T Rebind<T>(T d, Dictionary<Object, Object> map) where T : Delegate => (T)RebindAny(d, map, 0);
+		static Delegate RebindAny(Delegate d, Dictionary<Object, Object> map, int depth)
 		{
 			object target = d.Target;
 			if (target is Object o) return map.TryGetValue(o, out Object m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d;
-			if (target == null || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) return d;
+			if (target == null || depth > 3 || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) return d;
 			object copy = null;
 			foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				object v = f.GetValue(target), n = v;
 				if (v is Object fo && map.TryGetValue(fo, out Object fm)) n = fm;
-				else if (v is Delegate fd) n = Rebind(fd, map);
+				else if (v is Delegate fd) n = RebindAny(fd, map, depth + 1);
 				if (n == v) continue;
 				copy ??= typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
 				f.SetValue(copy, n);

@@ -16,7 +16,6 @@ namespace UnityEngine
 		static bool Dead(Object o) => o is null || o.destroyed;
 		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !Dead(o);
 		public override bool Equals(object o) => o is Object ob ? this == ob : o == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name + " (" + GetType().Name + ")";
@@ -47,7 +46,6 @@ namespace UnityEngine
 			Engine.Register(this);
 		}
 
-		public GameObject gameObject => this;
 		public bool activeSelf => self;
 		public bool activeInHierarchy
 		{
@@ -88,21 +86,9 @@ namespace UnityEngine
 			foreach (Component c in components) if (c is T t && !c.destroyed) l.Add(t);
 			return l.ToArray();
 		}
-		public T GetComponentInChildren<T>()
-		{
-			if (!activeInHierarchy) return default;
-			T t = GetComponent<T>();
-			if (t != null) return t;
-			foreach (Transform c in transform.children)
-			{
-				t = c.go.GetComponentInChildren<T>();
-				if (t != null) return t;
-			}
-			return default;
-		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type type)
+		internal Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
@@ -111,13 +97,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject g in Engine.all) if (!g.destroyed && g._name == name && g.activeInHierarchy) return g;
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag)
+		public static GameObject FindWithTag(string tag)
 		{
 			foreach (GameObject g in Engine.all) if (!g.destroyed && g.tag == tag && g.activeInHierarchy) return g;
 			return null;
@@ -133,9 +113,7 @@ namespace UnityEngine
 		public string tag { get => go.tag; set => go.tag = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 	}
 
 	public class Behaviour : Component
@@ -151,7 +129,7 @@ namespace UnityEngine
 				if (this is MonoBehaviour m) Engine.EnabledChanged(m);
 			}
 		}
-		public bool isActiveAndEnabled => on && go != null && go.activeInHierarchy;
+		internal bool isActiveAndEnabled => on && go != null && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour

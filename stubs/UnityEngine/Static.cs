@@ -10,7 +10,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double now;
-		public static float time => (float)now;
 		public static float deltaTime { get; internal set; }
 	}
 
@@ -20,8 +19,6 @@ namespace UnityEngine
 	{
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		public static bool GetKey(KeyCode k) => held.Contains(k);
-		public static bool GetKeyDown(KeyCode k) => held.Contains(k);
-		public static bool GetKeyUp(KeyCode k) => held.Contains(k);
 		public static Vector3 mousePosition { get; internal set; }
 	}
 
@@ -116,7 +113,7 @@ namespace UnityEngine
 							else if (f[0] == "s") data[k] = v;
 						}
 				}
-				catch (Exception e) { Debug.LogError("PlayerPrefs: " + e.Message); }
+				catch (Exception e) { Console.Error.WriteLine("PlayerPrefs: " + e.Message); }
 				return data;
 			}
 		}
@@ -157,7 +154,7 @@ namespace UnityEngine
 				File.WriteAllText(tmp, b.ToString());
 				File.Move(tmp, Path, true);
 			}
-			catch (Exception e) { Debug.LogError("PlayerPrefs: " + e.Message); }
+			catch (Exception e) { Console.Error.WriteLine("PlayerPrefs: " + e.Message); }
 		}
 	}
 
@@ -166,6 +163,5 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Error.WriteLine(message);
-		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 	}
 }

@@ -29,15 +29,14 @@ namespace UnityEngine
 			get => parentT == null ? lrot : parentT.rotation * lrot;
 			set => lrot = (parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value).Normalized();
 		}
-		public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
-		public Vector3 eulerAngles => rotation.eulerAngles;
+		internal Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
 
-		public Vector3 TransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = lpos + lrot * Vector3.Scale(lscale, p);
 			return parentT == null ? v : parentT.TransformPoint(v);
 		}
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = parentT == null ? p : parentT.InverseTransformPoint(p);
 			v = Quaternion.Inverse(lrot) * (v - lpos);
@@ -45,7 +44,6 @@ namespace UnityEngine
 			return new Vector3(D(v.x, lscale.x), D(v.y, lscale.y), D(v.z, lscale.z));
 		}
 
-		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -67,8 +65,6 @@ namespace UnityEngine
 			Engine.ActiveChanged(go, was);
 		}
 
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		/// <summary>A direct child by name (or a path "a/b"); inactive ones included.</summary>
 		public Transform Find(string n)
 		{

@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI widgets and UnityEngine.Events: state and events only, nothing drawn.
+// A listener that throws is logged to stderr and the others still run (Unity's event system logs and goes on).
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -12,7 +13,7 @@ namespace UnityEngine.Events
 		internal List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+		public void Invoke() { foreach (UnityAction a in calls.ToArray()) Engine.Guard(a, () => a()); }
 	}
 
 	public class UnityEvent<T0>
@@ -20,7 +21,7 @@ namespace UnityEngine.Events
 		internal List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) Engine.Guard(a, () => a(arg0)); }
 	}
 }
 

@@ -15,12 +15,12 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			HttpClient client = Client(Environment.GetEnvironmentVariable("http_proxy") ?? "");
+			string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
 			Task.Run(async () =>
 			{
 				try
 				{
-					using HttpResponseMessage r = await client.GetAsync(url);
+					using HttpResponseMessage r = await Client(proxy).GetAsync(url);
 					body = await r.Content.ReadAsStringAsync();
 					if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
 				}
