@@ -451,7 +451,7 @@ public class HumanGamer : Gamer, IListener
                 break;
             case EVENT_TYPE.CARD_AT: // Süresi dolan oyuncu bu oyuncu ise Photon ile kart tıklandı bildirilir
                 HumanGamer _humanGamer = Sender.GetComponent<HumanGamer>();
-                if (_humanGamer.latedID == pishtiPlayer.ID)
+                if (_humanGamer.latedID == pishtiPlayer.ID && card != null)
                 {
                     GameManager.Events.PostNotification(EVENT_TYPE.PHOTON_CARD_TIKLANDI, this);
                 }

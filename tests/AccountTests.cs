@@ -1,0 +1,307 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using PishtiPlayer;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 3: accounts and score tables (jobs 9-14 and the main menu's leaders), driven through the console
+// player's commands against the web service stand-in started here on a loopback port.
+public class AccountTests : IDisposable
+{
+	readonly string prefs = Path.GetTempFileName();
+	readonly WebService web = WebService.Start(0);
+
+	public AccountTests()
+	{
+		File.Delete(prefs);
+		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
+		Runner.RealTime = false;
+		Engine.Reset();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		web.Dispose();
+		Environment.SetEnvironmentVariable("http_proxy", null);
+		File.Delete(prefs);
+	}
+
+	/// <summary>Sets up the service's data as other players' games would (not through the screens under test).</summary>
+	string Api(string path)
+	{
+		using var c = new HttpClient(new HttpClientHandler { UseProxy = false });
+		return c.GetStringAsync("http://127.0.0.1:" + web.Port + "/Pisti/api/" + path).Result;
+	}
+
+	void Score(string id, string name, int system, int winLose, int pisti, int mode) =>
+		Api("updatescore/" + id + "/" + name + "/en/0/3/" + winLose + "/" + pisti + "/0/0/Computer/" + system + "/5.2.1.2/" + mode);
+
+	static string L(string key) => LanguageManager.Instance.GetTextValue(key);
+
+	static GameObject Obj(string name) => Runner.Active().Where(o => o.path.EndsWith("/" + name)).Select(o => o.go).FirstOrDefault();
+
+	static string Txt(string name) => Obj(name)?.GetComponent<Text>().text;
+
+	static string Msg() => Txt("MessageText");
+
+	static void Do(params string[] commands)
+	{
+		foreach (var c in commands) Assert.Equal("", Runner.Exec(c));
+	}
+
+	/// <summary>Runs frames (in real time, so the web answers can arrive) until done holds; fails after 10 s.</summary>
+	static void Until(Func<bool> done)
+	{
+		var sw = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(sw.Elapsed.TotalSeconds < 10, "timed out");
+			Runner.Run(0.05f);
+			System.Threading.Thread.Sleep(2);
+		}
+	}
+
+	/// <summary>Main menu, single-game setup, then its user button (login, or the profile for a short id).</summary>
+	static void ToAccount(int expect)
+	{
+		Runner.Boot();
+		Do("click SingleGameButton", "wait 0.1", "click UserButton", "wait 0.1");
+		Assert.Equal(expect, GameManager.Instance.Scene);
+	}
+
+	static void LoggedIn(string id)
+	{
+		PlayerPrefs.SetString("UserId", id);
+		PlayerPrefs.Save();
+	}
+
+	[Fact]
+	public void Job11_CreateUserMakesTheAccountAndOpensTheProfile()
+	{
+		ToAccount(6);
+		Do("click CreateButton", "wait 0.1", "type UserIdInputField ali veli", "type PasswordInputField pw 1",
+			"type QuestionInputField pet name", "type AnswerInputField rex", "click AvatarButton3");
+		Assert.Equal(Gamer.SpriteSec(3), Obj("Avatar").GetComponent<Image>().sprite);
+		Do("click CreateButton");
+		Until(() => Txt("UserIdText") == "ali_veli" && Obj("AvatarImage").GetComponent<Image>().sprite == Gamer.SpriteSec(3));
+		Assert.NotNull(Obj("ProfilePanel").GetComponent<UserUpdate>());
+		Until(() => Txt("OfflineText") == "0 (offline)");
+		Assert.Equal("ali_veli", PlayerPrefs.GetString("UserId"));
+		Assert.Equal("\"pet_name\"", Api("selectquestion/ali_veli"));
+		Assert.Contains("\"message\":\"\"", Api("getuser/ali_veli/pw_1/1"));
+	}
+
+	[Fact]
+	public void Job10_LoginStoresTheUserAndReturns()
+	{
+		Api("createuser/bob/pw1/dev/4/0/email/q/a");
+		ToAccount(6);
+		Do("type UserIdInputField bob", "type PasswordInputField pw1", "click LoginButton");
+		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+		Assert.Equal(("bob", 4), (GameManager.Settings.UserId, GameManager.Settings.Avatar));
+		Assert.Equal(("bob", 4), (PlayerPrefs.GetString("UserId"), PlayerPrefs.GetInt("Avatar")));
+	}
+
+	[Fact]
+	public void Job12_ProfileShowsScoresAndRatingsAndKeepsANewAvatar()
+	{
+		Api("createuser/bob/pw1/dev/2/0/email/q/a");
+		Score("bob", "Bob", 1, 1, 4, 1);    // offline 14
+		Score("cem", "Cem", 1, 1, 9, 1);    // offline 19: bob is second
+		Score("bob", "Bob", 1, 1, 0, 2);    // online 10: bob is first
+		LoggedIn("bob");
+		ToAccount(7);
+		Until(() => !string.IsNullOrEmpty(Txt("OnlineSiralamaText")));
+		Assert.Equal(("bob", "14 (offline)", "10 (online)"), (Txt("UserIdText"), Txt("OfflineText"), Txt("OnlineText")));
+		Assert.Equal(L("Rating3") + " : 2", Txt("GunlukText"));
+		Assert.Equal(L("Rating2") + " : 2", Txt("AylikText"));
+		Assert.Equal(L("Rating1") + " : 2", Txt("YillikText"));
+		Assert.Equal(L("Rating4") + " : 1", Txt("OnlineSiralamaText"));
+		Assert.Equal(Gamer.SpriteSec(2), Obj("AvatarImage").GetComponent<Image>().sprite);
+
+		Do("click AvatarButton7", "click BackButton");
+		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+		Assert.Contains("\"Avatar\":7", Api("getuser/bob/xxx/2"));
+		Assert.Equal(7, PlayerPrefs.GetInt("Avatar"));
+
+		Do("click UserButton");
+		Until(() => !string.IsNullOrEmpty(Txt("OnlineSiralamaText")));
+		Assert.Equal(Gamer.SpriteSec(7), Obj("AvatarImage").GetComponent<Image>().sprite);
+		Do("click SifreButton", "wait 0.1");
+		Assert.NotNull(Obj("PasswordPanel").GetComponent<PasswordChange>());
+		Do("click CancelButton", "wait 0.1", "click UserButton", "wait 0.1");
+		Assert.NotNull(Obj("LoginPanel").GetComponent<Login>());
+	}
+
+	[Fact]
+	public void Job13_PasswordChangeTakesTheNewPassword()
+	{
+		Api("createuser/bob/old/dev/0/0/email/q/a");
+		LoggedIn("bob");
+		ToAccount(7);
+		Do("click SifreButton", "wait 0.1");
+		Assert.Equal("bob", Txt("UserIdText"));
+		Do("type PasswordInputField old", "type NewPassword new", "click UpdateButton");
+		Until(() => GameManager.Instance.Scene == 7 && Obj("ProfilePanel") != null);
+		Do("click UserButton", "wait 0.1", "type PasswordInputField new", "click LoginButton");
+		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+	}
+
+	[Fact]
+	public void Job14_PasswordReminderShowsTheQuestionThenThePassword()
+	{
+		Api("createuser/bob/secret/dev/0/0/email/first_pet/rex");
+		ToAccount(6);
+		Do("type UserIdInputField bob", "click ForgotButton", "wait 0.1");
+		Assert.Equal("bob", Txt("UserIdText"));
+		Until(() => Txt("SoruText") == "first_pet");
+		Do("type CevapInputField rex", "click SendButton");
+		Until(() => Txt("PasswordText") == "secret");
+	}
+
+	[Fact]
+	public void Job9_ScoreTableListsTheModesWithTheOwnLineInBlue()
+	{
+		Score("bob", "Bob", 2, 1, 4, 1);
+		Score("averyveryverylongid123", "Carol", 3, 1, 0, 1);
+		Score("cem", "Cem", 1, -1, 0, 2);
+		LoggedIn("bob");
+		Runner.Boot();
+		Do("click ScoreButton");
+		string[] Rows() => Runner.Active().Where(o => o.go.name == "ScoreEntry(Clone)")
+			.Select(o => o.go.transform.Find("No").GetComponent<Text>().text + " " + o.go.transform.Find("Name").GetComponent<Text>().text
+				+ " " + o.go.transform.Find("Score").GetComponent<Text>().text + (o.go.transform.Find("Name").GetComponent<Text>().color.Equals(Color.blue) ? " blue" : "")).ToArray();
+		Until(() => Rows().Length == 2);
+		Assert.Equal(new[] { "1 bob 14 blue", "2 Carol 10" }, Rows());
+		Assert.Equal(L("ScoreAltBaslik5"), Txt("AltBaslik"));
+		Assert.Equal("GameItems_21", Obj("ScoreEntry(Clone)/Bayrak").GetComponent<Image>().sprite.name);
+		for (int mode = 2; mode <= 3; mode++)
+		{
+			Do("click SagButton", "wait 0.05");
+			Until(() => Rows().Length == 2);
+			Assert.Equal(new[] { "1 bob 14 blue", "2 Carol 10" }, Rows());
+		}
+		Do("click SagButton");
+		Until(() => Rows().Length == 1);
+		Assert.Equal(new[] { "1 cem -10" }, Rows());
+		Assert.Equal(L("ScoreAltBaslik6"), Txt("AltBaslik"));
+		Do("click SagButton");
+		Until(() => Rows().Length == 2);
+		Assert.Equal(L("ScoreAltBaslik5"), Txt("AltBaslik"));
+		Do("click BackButton", "wait 0.1");
+		Assert.Equal(0, GameManager.Instance.Scene);
+	}
+
+	[Fact]
+	public void Job1_MainMenuShowsTheLeaders()
+	{
+		Api("createuser/bob/pw/dev/5/0/email/q/a");
+		Score("bob", "Bob", 2, 1, 4, 1);
+		Score("averyveryverylongid123", "Carol", 3, 1, 9, 2);
+		Runner.Boot();
+		var ilan = Runner.Active().Select(o => o.go.GetComponent<MenuManager>()).First(m => m != null).ilan.transform;
+		Until(() => ilan.Find("Onlines").gameObject.activeSelf);
+		foreach (var s in new[] { "Gunlukler/Gunluk", "Ayliklar/Aylik", "Yilliklar/Yillik" })
+		{
+			Assert.Equal("bob", Txt(s));
+			Assert.Equal(Gamer.SpriteSec(5), Obj(s + "Avatar").GetComponent<Image>().sprite);
+			Assert.Equal("GameItems_62", Obj(s + "Bayrak").GetComponent<Image>().sprite.name);
+		}
+		Assert.Equal("Carol", Txt("Onlines/Online"));
+		Assert.Equal("GameItems_63", Obj("Onlines/OnlineBayrak").GetComponent<Image>().sprite.name);
+	}
+
+	[Fact]
+	public void EmptyFieldsGiveTheirMessages()
+	{
+		Api("createuser/bob/pw1/dev/0/0/email/q/rex");
+		LoggedIn("bob");
+		ToAccount(7);
+		Do("click SifreButton", "wait 0.1", "click UpdateButton");
+		Assert.Equal(L("UpdatePasswordMessage7"), Msg());
+		Do("type PasswordInputField old", "click UpdateButton");
+		Assert.Equal(L("UpdatePasswordMessage6"), Msg());
+
+		Do("click CancelButton", "wait 0.1", "click UserButton", "wait 0.1", "type UserIdInputField  ", "click LoginButton");
+		Assert.Equal(L("CreateUserMessage4"), Msg());
+		Do("type UserIdInputField bob", "click LoginButton");
+		Assert.Equal(L("CreateUserMessage3"), Msg());
+		Do("type UserIdInputField ", "click ForgotButton", "wait 0.1");
+		Assert.Equal(L("CreateUserMessage4"), Msg());
+
+		Do("click CreateButton", "wait 0.1");
+		foreach (var (type, key) in new[] { ("UserIdInputField a", "CreateUserMessage4"), ("PasswordInputField b", "CreateUserMessage3"),
+			("QuestionInputField c", "CreateUserMessage13"), ("AnswerInputField d", "CreateUserMessage14") })
+		{
+			Do("click CreateButton");
+			Assert.Equal(L(key), Msg());
+			Do("type " + type);
+		}
+
+		Do("click BackButton", "wait 0.1", "type UserIdInputField bob", "click ForgotButton");
+		Until(() => Txt("SoruText") == "q");
+		Do("click SendButton");
+		Assert.Equal(L("CreateUserMessage14"), Msg());
+	}
+
+	[Fact]
+	public void UnknownUserWrongPasswordAndWrongAnswerGiveTheirMessages()
+	{
+		Api("createuser/bob/pw1/dev/0/0/email/q/rex");
+		ToAccount(6);
+		Do("type UserIdInputField nobody", "type PasswordInputField pw1", "click LoginButton");
+		Until(() => Msg() == L("LoginUserMessage4"));
+		Do("type UserIdInputField bob", "type PasswordInputField pw2", "click LoginButton");
+		Until(() => Msg() == L("LoginUserMessage6"));
+
+		Do("click CreateButton", "wait 0.1", "type UserIdInputField bob", "type PasswordInputField x", "type QuestionInputField q", "type AnswerInputField a", "click CreateButton");
+		Until(() => Msg() == L("System1"));
+		Assert.Equal(13, GameManager.Instance.Scene);
+
+		Do("click BackButton", "wait 0.1", "type UserIdInputField nobody", "click ForgotButton");
+		Until(() => Msg() == L("System1"));
+		Do("click BackButton", "wait 0.1", "type UserIdInputField bob", "click ForgotButton");
+		Until(() => Txt("SoruText") == "q");
+		Do("type CevapInputField cat", "click SendButton");
+		Until(() => Msg() == L("ForgotPasswordAlt2"));
+		Assert.Equal("", Txt("PasswordText"));
+
+		LoggedIn("bob");
+		ToAccount(7);
+		Do("click SifreButton", "wait 0.1", "type PasswordInputField pw2", "type NewPassword new", "click UpdateButton");
+		Until(() => Msg() == L("LoginUserMessage6"));
+		Assert.Contains("\"message\":\"\"", Api("getuser/bob/pw1/1"));
+	}
+
+	[Fact]
+	public void WithTheServerDownEachScreenSaysSo()
+	{
+		web.Dispose();
+		Runner.Boot();
+		Do("click ScoreButton");
+		Until(() => Msg() == L("System1"));
+		Do("click BackButton", "wait 0.1", "click SingleGameButton", "wait 0.1", "click UserButton", "wait 0.1",
+			"type UserIdInputField bob", "type PasswordInputField pw", "click LoginButton");
+		Until(() => Msg() == L("System1"));
+		Do("click ForgotButton", "wait 0.1");
+		Until(() => Msg() == L("System1"));
+		Do("type CevapInputField x", "click SendButton", "wait 0.05");
+		Until(() => Msg() == L("System1"));
+		Do("click BackButton", "wait 0.1", "click CreateButton", "wait 0.1", "type UserIdInputField a", "type PasswordInputField b",
+			"type QuestionInputField c", "type AnswerInputField d", "click CreateButton");
+		Until(() => Msg() == L("System1"));
+
+		LoggedIn("bob");
+		ToAccount(7);
+		Do("click SifreButton", "wait 0.1", "type PasswordInputField a", "type NewPassword b", "click UpdateButton");
+		Until(() => Msg() == L("System1"));
+	}
+}
