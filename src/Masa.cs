@@ -580,7 +580,9 @@ public class Masa : MonoBehaviour, IListener
     public void AllGamersSetup(byte _gamerNo, byte _ID, byte _avatar, string _userId, byte _system)
     {
         Gamer mGamer = thisGamer.GetComponent<Gamer>();
-        if (mGamer.pishtiPlayer.ID != _ID)
+        // Setups replayed from before this client's own GamerSetup (oyuncuSayisi still 0) are
+        // skipped; the master sends every seat again.
+        if (mGamer.pishtiPlayer.ID != _ID && oyuncuSayisi > 0)
         {
             // Seat index relative to this client, who is always gamers[0]. For example, with 4
             // players, gamer 1 seen from gamer 3 gives -2, which wraps to seat 2.
@@ -615,16 +617,19 @@ public class Masa : MonoBehaviour, IListener
         bool greturn = false;
         for (int i = 0; i < oyuncuSayisi && !greturn; i++)
         {
-            // The isDisconnected check means a second leave message for the same ID does nothing.
-            // The cast assumes every online seat is a HumanGamer.
-            if (gamers[i] != null && gamers[i].pishtiPlayer.ID == _ID && !((HumanGamer)gamers[i]).isDisconnected)
+            // A second leave message for the same ID only hands the turn over, since the master
+            // may have changed in between. The cast assumes every online seat is a HumanGamer.
+            if (gamers[i] != null && gamers[i].pishtiPlayer.ID == _ID)
             {
                 greturn = true;
-                gamers[i].gameObject.transform.Find("Bayrak").gameObject.SetActive(false);
-                gamers[i].gameObject.transform.Find("NameCanvas").gameObject.SetActive(false);
-                // Each player who leaves gets the next computer avatar, counting up from 21.
-                gamers[i].GetComponent<SpriteRenderer>().sprite = Gamer.SpriteSec(computerAvatar++);
-                ((HumanGamer)gamers[i]).isDisconnected = true;
+                if (!((HumanGamer)gamers[i]).isDisconnected)
+                {
+                    gamers[i].gameObject.transform.Find("Bayrak").gameObject.SetActive(false);
+                    gamers[i].gameObject.transform.Find("NameCanvas").gameObject.SetActive(false);
+                    // Each player who leaves gets the next computer avatar, counting up from 21.
+                    gamers[i].GetComponent<SpriteRenderer>().sprite = Gamer.SpriteSec(computerAvatar++);
+                    ((HumanGamer)gamers[i]).isDisconnected = true;
+                }
                 // Only the master client hands the turn of a player who left over to automatic
                 // play, so just one client drives that seat.
                 if (gamers[0].pishtiPlayer.GamerNo == GameManager.Settings.masterClientNo)

@@ -382,7 +382,7 @@ public class MultiGameManager : MonoBehaviour, IListener {
 		
 		if (!PhotonNetwork.isMasterClient && !hazirYollandi) {
 			
-			bool hepsiDolu = true;
+			bool hepsiDolu = masaBehavior.oyuncuSayisi > 0;
 			for (int i=0;i<masaBehavior.oyuncuSayisi && hepsiDolu;i++) {
 				if (masaBehavior.gamers[i] == null) {
 					hepsiDolu = false;
