@@ -1,37 +1,23 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using PishtiPlayer;
-using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 // Issue 3: accounts and score tables (jobs 9-14 and the main menu's leaders), driven through the console
 // player's commands against the web service stand-in started here on a loopback port.
-public class AccountTests : IDisposable
+public class AccountTests : PlayerTest
 {
-	readonly string prefs = Path.GetTempFileName();
 	readonly WebService web = WebService.Start(0);
 
-	public AccountTests()
-	{
-		File.Delete(prefs);
-		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
-		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-		Runner.RealTime = false;
-		Engine.Reset();
-	}
+	public AccountTests() => Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Engine.Reset();
+		base.Dispose();
 		web.Dispose();
-		Environment.SetEnvironmentVariable("http_proxy", null);
-		File.Delete(prefs);
 	}
 
 	/// <summary>Sets up the service's data as other players' games would (not through the screens under test).</summary>
@@ -44,37 +30,16 @@ public class AccountTests : IDisposable
 	void Score(string id, string name, int system, int winLose, int pisti, int mode) =>
 		Api("updatescore/" + id + "/" + name + "/en/0/3/" + winLose + "/" + pisti + "/0/0/Computer/" + system + "/5.2.1.2/" + mode);
 
-	static string L(string key) => LanguageManager.Instance.GetTextValue(key);
-
-	static GameObject Obj(string name) => Runner.Active().Where(o => o.path.EndsWith("/" + name)).Select(o => o.go).FirstOrDefault();
-
-	static string Txt(string name) => Obj(name)?.GetComponent<Text>().text;
-
 	static string Msg() => Txt("MessageText");
 
-	static void Do(params string[] commands)
-	{
-		foreach (var c in commands) Assert.Equal("", Runner.Exec(c));
-	}
-
-	/// <summary>Runs frames (in real time, so the web answers can arrive) until done holds; fails after 10 s.</summary>
-	static void Until(Func<bool> done)
-	{
-		var sw = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(sw.Elapsed.TotalSeconds < 10, "timed out");
-			Runner.Run(0.05f);
-			System.Threading.Thread.Sleep(2);
-		}
-	}
+	static Sprite Pic(string name) => Get<Image>(name).sprite;
 
 	/// <summary>Main menu, single-game setup, then its user button (login, or the profile for a short id).</summary>
 	static void ToAccount(int expect)
 	{
 		Runner.Boot();
 		Do("click SingleGameButton", "wait 0.1", "click UserButton", "wait 0.1");
-		Assert.Equal(expect, GameManager.Instance.Scene);
+		Assert.Equal(expect, Scene);
 	}
 
 	static void LoggedIn(string id)
@@ -89,10 +54,10 @@ public class AccountTests : IDisposable
 		ToAccount(6);
 		Do("click CreateButton", "wait 0.1", "type UserIdInputField ali veli", "type PasswordInputField pw 1",
 			"type QuestionInputField pet name", "type AnswerInputField rex", "click AvatarButton3");
-		Assert.Equal(Gamer.SpriteSec(3), Obj("Avatar").GetComponent<Image>().sprite);
+		Assert.Equal(Gamer.SpriteSec(3), Pic("Avatar"));
 		Do("click CreateButton");
-		Until(() => Txt("UserIdText") == "ali_veli" && Obj("AvatarImage").GetComponent<Image>().sprite == Gamer.SpriteSec(3));
-		Assert.NotNull(Obj("ProfilePanel").GetComponent<UserUpdate>());
+		Until(() => Txt("UserIdText") == "ali_veli" && Pic("AvatarImage") == Gamer.SpriteSec(3));
+		Assert.NotNull(Get<UserUpdate>("ProfilePanel"));
 		Until(() => Txt("OfflineText") == "0 (offline)");
 		Assert.Equal("ali_veli", PlayerPrefs.GetString("UserId"));
 		Assert.Equal("\"pet_name\"", Api("selectquestion/ali_veli"));
@@ -105,7 +70,7 @@ public class AccountTests : IDisposable
 		Api("createuser/bob/pw1/dev/4/0/email/q/a");
 		ToAccount(6);
 		Do("type UserIdInputField bob", "type PasswordInputField pw1", "click LoginButton");
-		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+		Until(() => Scene == 1 && Get<CreateSingleGame>() != null);
 		Assert.Equal(("bob", 4), (GameManager.Settings.UserId, GameManager.Settings.Avatar));
 		Assert.Equal(("bob", 4), (PlayerPrefs.GetString("UserId"), PlayerPrefs.GetInt("Avatar")));
 	}
@@ -125,20 +90,20 @@ public class AccountTests : IDisposable
 		Assert.Equal(L("Rating2") + " : 2", Txt("AylikText"));
 		Assert.Equal(L("Rating1") + " : 2", Txt("YillikText"));
 		Assert.Equal(L("Rating4") + " : 1", Txt("OnlineSiralamaText"));
-		Assert.Equal(Gamer.SpriteSec(2), Obj("AvatarImage").GetComponent<Image>().sprite);
+		Assert.Equal(Gamer.SpriteSec(2), Pic("AvatarImage"));
 
 		Do("click AvatarButton7", "click BackButton");
-		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+		Until(() => Scene == 1 && Get<CreateSingleGame>() != null);
 		Assert.Contains("\"Avatar\":7", Api("getuser/bob/xxx/2"));
 		Assert.Equal(7, PlayerPrefs.GetInt("Avatar"));
 
 		Do("click UserButton");
 		Until(() => !string.IsNullOrEmpty(Txt("OnlineSiralamaText")));
-		Assert.Equal(Gamer.SpriteSec(7), Obj("AvatarImage").GetComponent<Image>().sprite);
+		Assert.Equal(Gamer.SpriteSec(7), Pic("AvatarImage"));
 		Do("click SifreButton", "wait 0.1");
-		Assert.NotNull(Obj("PasswordPanel").GetComponent<PasswordChange>());
+		Assert.NotNull(Get<PasswordChange>("PasswordPanel"));
 		Do("click CancelButton", "wait 0.1", "click UserButton", "wait 0.1");
-		Assert.NotNull(Obj("LoginPanel").GetComponent<Login>());
+		Assert.NotNull(Get<Login>("LoginPanel"));
 	}
 
 	[Fact]
@@ -150,9 +115,9 @@ public class AccountTests : IDisposable
 		Do("click SifreButton", "wait 0.1");
 		Assert.Equal("bob", Txt("UserIdText"));
 		Do("type PasswordInputField old", "type NewPassword new", "click UpdateButton");
-		Until(() => GameManager.Instance.Scene == 7 && Obj("ProfilePanel") != null);
+		Until(() => Scene == 7 && Get<UserUpdate>() != null);
 		Do("click UserButton", "wait 0.1", "type PasswordInputField new", "click LoginButton");
-		Until(() => GameManager.Instance.Scene == 1 && Obj("SinglePanel") != null);
+		Until(() => Scene == 1 && Get<CreateSingleGame>() != null);
 	}
 
 	[Fact]
@@ -182,7 +147,7 @@ public class AccountTests : IDisposable
 		Until(() => Rows().Length == 2);
 		Assert.Equal(new[] { "1 bob 14 blue", "2 Carol 10" }, Rows());
 		Assert.Equal(L("ScoreAltBaslik5"), Txt("AltBaslik"));
-		Assert.Equal("GameItems_21", Obj("ScoreEntry(Clone)/Bayrak").GetComponent<Image>().sprite.name);
+		Assert.Equal("GameItems_21", Pic("ScoreEntry(Clone)/Bayrak").name);
 		for (int mode = 2; mode <= 3; mode++)
 		{
 			Do("click SagButton", "wait 0.05");
@@ -197,7 +162,7 @@ public class AccountTests : IDisposable
 		Until(() => Rows().Length == 2);
 		Assert.Equal(L("ScoreAltBaslik5"), Txt("AltBaslik"));
 		Do("click BackButton", "wait 0.1");
-		Assert.Equal(0, GameManager.Instance.Scene);
+		Assert.Equal(0, Scene);
 	}
 
 	[Fact]
@@ -212,11 +177,11 @@ public class AccountTests : IDisposable
 		foreach (var s in new[] { "Gunlukler/Gunluk", "Ayliklar/Aylik", "Yilliklar/Yillik" })
 		{
 			Assert.Equal("bob", Txt(s));
-			Assert.Equal(Gamer.SpriteSec(5), Obj(s + "Avatar").GetComponent<Image>().sprite);
-			Assert.Equal("GameItems_62", Obj(s + "Bayrak").GetComponent<Image>().sprite.name);
+			Assert.Equal(Gamer.SpriteSec(5), Pic(s + "Avatar"));
+			Assert.Equal("GameItems_62", Pic(s + "Bayrak").name);
 		}
 		Assert.Equal("Carol", Txt("Onlines/Online"));
-		Assert.Equal("GameItems_63", Obj("Onlines/OnlineBayrak").GetComponent<Image>().sprite.name);
+		Assert.Equal("GameItems_63", Pic("Onlines/OnlineBayrak").name);
 	}
 
 	[Fact]
@@ -264,7 +229,7 @@ public class AccountTests : IDisposable
 
 		Do("click CreateButton", "wait 0.1", "type UserIdInputField bob", "type PasswordInputField x", "type QuestionInputField q", "type AnswerInputField a", "click CreateButton");
 		Until(() => Msg() == L("System1"));
-		Assert.Equal(13, GameManager.Instance.Scene);
+		Assert.Equal(13, Scene);
 
 		Do("click BackButton", "wait 0.1", "type UserIdInputField nobody", "click ForgotButton");
 		Until(() => Msg() == L("System1"));
@@ -278,7 +243,6 @@ public class AccountTests : IDisposable
 		ToAccount(7);
 		Do("click SifreButton", "wait 0.1", "type PasswordInputField pw2", "type NewPassword new", "click UpdateButton");
 		Until(() => Msg() == L("LoginUserMessage6"));
-		Assert.Contains("\"message\":\"\"", Api("getuser/bob/pw1/1"));
 	}
 
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Issue 2, job 15 (the ad events) and the EventManager's rules the game rests on.
-public class EventTests
+public class EventTests : PlayerTest
 {
 	class Probe : MonoBehaviour, IListener
 	{
@@ -33,7 +33,6 @@ public class EventTests
 	[Fact]
 	public void PostsReachTheListenersRegisteredWhenTheyStartAndOnlyTheTargetWhenOneIsGiven()
 	{
-		Engine.Reset();
 		var em = new GameObject("GameManager").AddComponent<EventManager>();
 		var log = new List<string>();
 		Probe P(string n) { var p = new GameObject(n).AddComponent<Probe>(); p.log = log; return p; }
@@ -61,6 +60,5 @@ public class EventTests
 		em.PostNotification(T, a);
 		em.PostNotification(T, a, d);
 		Assert.Equal(new[] { "a" }, log);
-		Engine.Reset();
 	}
 }

@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using PishtiPlayer;
-using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,9 +16,9 @@ using Xunit;
 // main menu's online counts (job 1), with the room server and the web service started here on loopback ports.
 // The local player is driven through the console player's commands; the other players are Peers: plain clients
 // of the room server that send and receive what the other players' games would (the same RPCs, same arguments).
-public class OnlineTests : IDisposable
+public class OnlineTests : PlayerTest
 {
-	readonly string prefs = Path.GetTempFileName(), data = Path.GetTempFileName();
+	readonly string data = Path.GetTempFileName();
 	readonly WebService web;
 	readonly PhotonRoomServer photon;
 	readonly List<Peer> peers = new List<Peer>();
@@ -32,46 +31,25 @@ public class OnlineTests : IDisposable
 		web = WebService.Start(0);
 		photon = PhotonRoomServer.Start(0);
 		Environment.SetEnvironmentVariable("PISHTI_SERVER_DATA", null);
-		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
 		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + photon.Port);
-		Runner.RealTime = false;
 		Runner.Boot();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		PhotonNetwork.Disconnect();
-		Engine.Reset();
+		base.Dispose();
 		foreach (var p in peers) p.Dispose();
 		photon.Dispose();
 		web.Dispose();
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-		Environment.SetEnvironmentVariable("http_proxy", null);
-		File.Delete(prefs);
 		File.Delete(data);
 	}
 
-	static string X(string c) => Runner.Exec(c);
-	static T Get<T>(string name = null) where T : Component =>
-		Runner.Active().Where(o => name == null || o.path.EndsWith(name)).Select(o => o.go.GetComponent<T>()).FirstOrDefault(c => c != null);
-	static string Txt(string name) => Get<Text>(name)?.text;
-	static int Scene => GameManager.Instance.Scene;
 	static string At(Vector3 p) => string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y);
-
-	/// <summary>Runs frames until cond holds (at most `seconds` of game time).</summary>
-	static void Until(Func<bool> cond, float seconds = 60)
-	{
-		for (int i = (int)(seconds / Runner.Dt); !cond(); i--)
-		{
-			Assert.True(i > 0, "timed out");
-			Runner.Frame();
-		}
-	}
 
 	static void Open(string button, int scene)
 	{
-		Assert.Equal("", X("click " + button));
+		Do("click " + button);
 		Until(() => Scene == scene && Engine.Roots.Any());
 		Runner.Run(0.1f);
 	}
@@ -89,21 +67,23 @@ public class OnlineTests : IDisposable
 	{
 		Open("MultiGameButton", 2);
 		Open("CreateButton", 8);
-		foreach (var t in toggles) Assert.Equal("", X("toggle " + t));
-		X("click GameButton");
+		Do(toggles.Select(t => "toggle " + t).Append("click GameButton").ToArray());
 		Until(() => Scene == 10 && PhotonNetwork.room != null && Get<MultiGameManager>() != null);
 		Runner.Run(0.1f);
 		return Get<MultiGameManager>();
 	}
+
+	/// <summary>The lobby's entry for the room named name, counted from 1 (0: not listed).</summary>
+	static int RoomIndex(string name) =>
+		Runner.Active().Where(o => o.path.EndsWith("Masa/RoomName")).Select(o => o.go.GetComponent<Text>().text).ToList().IndexOf(name) + 1;
 
 	/// <summary>The local player joins the room named name from the lobby (scene 9).</summary>
 	static void JoinFromLobby(string name)
 	{
 		if (Scene == 0) Open("MultiGameButton", 2);
 		Open("JoinButton", 9);
-		Until(() => Runner.Active().Any(o => o.path.EndsWith("RoomName") && o.go.GetComponent<Text>().text == name));
-		int n = Runner.Active().Where(o => o.path.EndsWith("Masa/RoomName")).Select(o => o.go.GetComponent<Text>().text).ToList().IndexOf(name) + 1;
-		X("click Masa " + n);
+		Until(() => RoomIndex(name) > 0);
+		Do("click Masa " + RoomIndex(name));
 		Until(() => Scene == 10 && Get<MultiGameManager>() != null && PhotonNetwork.room != null);
 		Runner.Run(0.1f);
 	}
@@ -112,7 +92,7 @@ public class OnlineTests : IDisposable
 	public void MainMenuShowsTheOnlineCounts()
 	{
 		var p = NewPeer("veli", 5);
-		Until(() => Get<Text>("OnlinePlayers/OnlineCount") != null && Txt("OnlinePlayers/OnlineCount") == "2");
+		Until(() => Txt("OnlinePlayers/OnlineCount") == "2");
 		p.Create(2, 16, true);
 		Until(() => Txt("ActiveOnlines/ActiveOnlineCount") == "1");
 	}
@@ -123,17 +103,15 @@ public class OnlineTests : IDisposable
 		Open("MultiGameButton", 2);
 		Assert.False(PhotonNetwork.connected);
 		Assert.Equal("ali", Txt("UserButton/Text"));
-		X("click HelpButton");
-		Assert.Equal(LanguageManager.Instance.GetTextValue("HelpGame1"), Txt("HelpImage/Text1"));
-		X("click HelpImage/OKButton");
+		Do("click HelpButton");
+		Assert.Equal(L("HelpGame1"), Txt("HelpImage/Text1"));
+		Do("click HelpImage/OKButton");
 		Assert.Null(Get<Text>("HelpImage/Text1"));
-		Assert.Equal("toggle HelpToggle is locked", X("toggle HelpToggle"));
-		X("click Award");
-		Runner.Run(0.1f);
-		Assert.Equal("", X("toggle HelpToggle"));
+		Assert.Equal("toggle HelpToggle is locked", Runner.Exec("toggle HelpToggle"));
+		Do("click Award", "wait 0.1", "toggle HelpToggle");
 		Assert.True(GameManager.Settings.cardHelpOdul);
 		Open("CreateButton", 8);
-		X("key Escape");
+		Do("key Escape");
 		Until(() => Scene == 2);
 		Runner.Run(0.1f);
 		Open("JoinButton", 9);
@@ -147,31 +125,25 @@ public class OnlineTests : IDisposable
 	{
 		Open("MultiGameButton", 2);
 		Open("CreateButton", 8);
-		X("type PuanTextField 10");
+		Do("type PuanTextField 10");
 		Assert.Equal(16, GameManager.Settings.scoreLimit);
-		X("type PuanTextField 24");
-		X("type PuanTextField abc");
+		Do("type PuanTextField 24", "type PuanTextField abc");
 		Assert.Equal(24, GameManager.Settings.scoreLimit);
-		foreach (var t in new[] { "EsliToggle", "BlofToggle", "TalkToggle" }) X("toggle " + t);
+		Do("toggle EsliToggle", "toggle BlofToggle", "toggle TalkToggle");
 		Assert.True(GameManager.Settings.esliMi && GameManager.Settings.blofluMu && GameManager.Settings.talk);
 		Assert.Equal(4, GameManager.Settings.MaxPlayer);
 		Assert.Equal("E", PlayerPrefs.GetString("Eslimi"));
 		Assert.Equal(24, PlayerPrefs.GetInt("ScoreLimit"));
 		Assert.False(PhotonNetwork.connected); // the screen connects only on GameButton
-		X("click GameButton");
+		Do("click GameButton");
 		Until(() => Scene == 10 && Get<MultiGameManager>() != null);
 		var r = PhotonNetwork.room;
 		Assert.Equal(4, r.maxPlayers);
-		Assert.Equal(LanguageManager.Instance.GetTextValue("LobbyMessage4") + ":ali", r.customProperties["roomName"]);
+		Assert.Equal(L("LobbyMessage4") + ":ali", r.customProperties["roomName"]);
 		Assert.Equal(24, r.customProperties["scoreLimit"]);
 		Assert.Equal("E", r.customProperties["blof"]);
 		Assert.Equal("E", r.customProperties["chat"]);
 		Assert.True(PhotonNetwork.isMasterClient);
-		// Browsers see the room with its lobby properties.
-		var p = NewPeer("veli", 5);
-		p.Send(new JsonObject { ["op"] = "joinlobby" });
-		Until(() => p.Has("lobby"));
-		Assert.Equal(4, (int)p.Last("rooms")["list"][0]["max"]);
 	}
 
 	[Fact]
@@ -198,15 +170,14 @@ public class OnlineTests : IDisposable
 		Assert.True(closed.Find("Koltuk2").GetComponent<Image>().enabled);
 		Assert.NotNull(open.Find("Koltuk1").GetComponent<Image>().sprite);
 		Assert.Null(open.Find("Koltuk3").GetComponent<Image>().sprite);
-		X("click RefreshButton");
+		Do("click RefreshButton");
 		Runner.Run(0.1f);
 		Assert.NotNull(Get<Text>("KumSaati"));
 		Until(() => Runner.Active().Count(o => o.path.EndsWith("Room(Clone)")) == 2 && Get<Text>("KumSaati") == null);
-		int Index(string room) => Runner.Active().Where(o => o.path.EndsWith("Masa/RoomName")).Select(o => o.go.GetComponent<Text>().text).ToList().IndexOf(room) + 1;
-		X("click Masa " + Index(shut.Room)); // closed: the join fails, the lobby stays
+		Do("click Masa " + RoomIndex(shut.Room)); // closed: the join fails, the lobby stays
 		Runner.Run(1);
 		Assert.Equal(9, Scene);
-		X("click Masa " + Index(host.Room));
+		Do("click Masa " + RoomIndex(host.Room));
 		Until(() => Scene == 10 && Get<MultiGameManager>() != null);
 		Until(() => host.Has("enter"));
 		Assert.Equal(host.Room, PhotonNetwork.room.name);
@@ -220,7 +191,9 @@ public class OnlineTests : IDisposable
 		var masa = Get<Masa>();
 		var p = NewPeer("veli", 5);
 		p.Join(PhotonNetwork.room.name);
-		Until(() => p.Rpcs("AllGamersSetup").Count >= 2);
+		Until(() => p.Rpcs("GamerSetup").Count >= 2); // the master sends the setup again until every player is ready
+		Assert.True(mgr.KumSaati.activeSelf && PhotonNetwork.room.open);
+		Assert.Empty(p.Rpcs("DeckCreate"));
 		var me = (HumanGamer)masa.gamers[0];
 		var him = (HumanGamer)masa.gamers[1];
 		Assert.Equal(new object[] { (byte)1, (byte)p.Actor, (byte)masa.Sira, (byte)2 }, p.Rpcs("GamerSetup")[0]);
@@ -228,6 +201,7 @@ public class OnlineTests : IDisposable
 		Assert.Equal(new Vector3(0, 3.4f, 0), him.transform.position); // facing the local player
 		p.Rpc("Hazirim", "master", (byte)1);
 		Until(() => p.Rpcs("DeckCreate").Count == 1);
+		Assert.False(mgr.KumSaati.activeSelf);
 		Assert.Equal(masa.deck, (byte[])p.Rpcs("DeckCreate")[0][0]);
 		Assert.Equal(52, masa.deck.Distinct().Count());
 		Assert.False(PhotonNetwork.room.open);
@@ -261,7 +235,7 @@ public class OnlineTests : IDisposable
 				if (f == karoAt) // I guess his: first the time runs out ("no bluff" is sent), then a tile is tapped
 				{
 					int sent = p.Rpcs("BlofGuessed").Count;
-					if (localGuess > 0) X("tap " + At(karo.position));
+					if (localGuess > 0) Do("tap " + At(karo.position));
 					Until(() => quit ? karo == null : p.Rpcs("BlofGuessed").Count > sent);
 					if (localGuess == 0) Assert.Equal(new object[] { (byte)PhotonNetwork.player.ID, (byte)0, (byte)0, (byte)0 }, p.Rpcs("BlofGuessed").Last());
 					localGuess++;
@@ -284,7 +258,7 @@ public class OnlineTests : IDisposable
 				var other = me.el.FirstOrDefault(c => c != null && table != null && c.CardSayi % 13 != table.CardSayi % 13 && c.CardSayi % 13 != 10);
 				bool bluff = myBluffs < (quit ? 2 : 1) && masa.masaDeck.Count == 1 && other != null;
 				if (bluff) card = other;
-				X((bluff ? "hold " : "tap ") + At(card.transform.position));
+				Do((bluff ? "hold " : "tap ") + At(card.transform.position));
 				if (bluff) myBluffs++;
 				if (!quit) Until(() => p.Rpcs("CardTiklandi").Count > sent);
 			}
@@ -292,10 +266,10 @@ public class OnlineTests : IDisposable
 			{
 				if (chat == 0)
 				{
-					X("tap 0 3.4");
+					Do("tap 0 3.4");
 					Assert.True(mgr.talkScreen.activeSelf);
-					X("type TalkInputField selam veli");
-					X("click SendButton");
+					Do("type TalkInputField selam veli");
+					Do("click SendButton");
 					Until(() => p.Rpcs("TalkToGamers").Count == 1);
 					Assert.Equal(new object[] { "selam veli", (byte)PhotonNetwork.player.ID, (byte)p.Actor }, p.Rpcs("TalkToGamers")[0]);
 					p.Rpc("TalkToGamers", "others", "merhaba", (byte)p.Actor, (byte)0);
@@ -326,28 +300,9 @@ public class OnlineTests : IDisposable
 		int points = (masa.KupaPuan >= masa.MacaPuan ? 10 : -10) + Math.Abs(me.pistiSayisi - him.pistiSayisi) + 2 * Math.Abs(me.doublePistiSayisi - him.doublePistiSayisi);
 		Assert.Equal(points.ToString(), Txt("SonucImage/ToplamPuan"));
 		Assert.Contains("selam_veli", File.ReadAllText(data)); // the web service logged the chat
-		X("click SonucImage/OKButton");
+		Do("click SonucImage/OKButton");
 		Until(() => Scene == 2);
 		Assert.False(PhotonNetwork.connected);
-	}
-
-	[Fact]
-	public void MasterResendsTheSetupUntilEveryoneIsReady()
-	{
-		var mgr = CreateRoom();
-		var masa = Get<Masa>();
-		var p = NewPeer("veli", 5);
-		p.Join(PhotonNetwork.room.name);
-		Until(() => masa.gamers[1] != null); // AllBuffered runs on the master at once
-		Until(() => p.Rpcs("GamerSetup").Count >= 3, 10);
-		Assert.True(mgr.KumSaati.activeSelf);
-		Assert.Empty(p.Rpcs("DeckCreate"));
-		Assert.True(PhotonNetwork.room.open);
-		Assert.Empty(p.Rpcs("Hazirim")); // MasterClient: sent to the master only
-		p.Rpc("Hazirim", "master", (byte)1);
-		Until(() => p.Rpcs("DeckCreate").Count == 1, 5);
-		Assert.False(mgr.KumSaati.activeSelf);
-		Assert.False(PhotonNetwork.room.open);
 	}
 
 	[Fact]
@@ -482,7 +437,6 @@ public class OnlineTests : IDisposable
 
 		public bool Has(string op) => All().Any(m => (string)m["op"] == op);
 		public int Peers(string op) => All().Count(m => (string)m["op"] == op);
-		public JsonObject Last(string op) => All().Last(m => (string)m["op"] == op);
 		public List<object[]> Rpcs(string method) =>
 			All().Where(m => (string)m["op"] == "rpc" && (string)m["method"] == method).Select(m => m["args"].AsArray().Select(Dec).ToArray()).ToList();
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using PishtiPlayer;
-using SmartLocalization;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -11,33 +9,8 @@ using Xunit;
 
 // Issue 4: the single-game setup (job 3) and the single game (job 4) as the player builds scenes 1 and 5, and the
 // rules the game rests on (deck, the computer's choice, pişti and bluff scoring, end of a deal, teams).
-public class SingleGameTests : IDisposable
+public class SingleGameTests : PlayerTest
 {
-	readonly string prefs = Path.GetTempFileName();
-
-	public SingleGameTests()
-	{
-		File.Delete(prefs);
-		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
-		Environment.SetEnvironmentVariable("http_proxy", null);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-		Runner.RealTime = false;
-	}
-
-	public void Dispose()
-	{
-		Environment.SetEnvironmentVariable("http_proxy", null);
-		Engine.Reset();
-		File.Delete(prefs);
-	}
-
-	static string Do(string command) => Runner.Exec(command);
-
-	static T Get<T>(string name = "") where T : Component =>
-		Runner.Active().Where(o => o.path.EndsWith(name)).Select(o => o.go.GetComponent<T>()).FirstOrDefault(c => c != null);
-
-	static string Lang(string key) => LanguageManager.Instance.GetTextValue(key);
-
 	/// <summary>Main menu, then the setup screen.</summary>
 	static void ToSetup()
 	{
@@ -90,69 +63,51 @@ public class SingleGameTests : IDisposable
 	{
 		ToSetup();
 		var s = GameManager.Settings;
-		Assert.Equal(1, GameManager.Instance.Scene);
-		Assert.False(s.esliMi);
-		Do("toggle EsliToggle");
-		Assert.True(s.esliMi);
-		Assert.Equal(4, s.MaxPlayer);
-		Assert.Equal("E", PlayerPrefs.GetString("Eslimi"));
-		Do("toggle BlofToggle");
-		Assert.True(s.blofluMu);
-		Assert.Equal("E", PlayerPrefs.GetString("Bloflumu"));
+		Assert.False(s.esliMi || s.blofluMu);
+		Do("toggle EsliToggle", "toggle BlofToggle");
+		Assert.Equal((true, 4, true), (s.esliMi, s.MaxPlayer, s.blofluMu));
+		Assert.Equal(("E", "E"), (PlayerPrefs.GetString("Eslimi"), PlayerPrefs.GetString("Bloflumu")));
 
-		var field = Get<InputField>("PuanTextField");
 		Do("type PuanTextField 40");
 		Assert.Equal(40, PlayerPrefs.GetInt("ScoreLimit"));
 		Do("type PuanTextField 10");
 		Assert.Equal(16, s.scoreLimit);
-		Assert.Equal("10", field.text);
+		Assert.Equal("10", Get<InputField>("PuanTextField").text);
 		Do("type PuanTextField abc");
-		Assert.Equal(16, s.scoreLimit);
-		Assert.Equal(16, PlayerPrefs.GetInt("ScoreLimit"));
+		Assert.Equal((16, 16), (s.scoreLimit, PlayerPrefs.GetInt("ScoreLimit")));
 
-		// Card help stays locked until a rewarded ad is watched to its end.
-		Assert.Contains("locked", Do("toggle HelpToggle"));
-		Advertisement.NextResult = ShowResult.Skipped;
-		Do("click Award");
-		Runner.Run(0.1f);
-		Assert.Contains("locked", Do("toggle HelpToggle"));
-		Advertisement.NextResult = ShowResult.Failed;
-		Do("click Award");
-		Runner.Run(0.1f);
-		Assert.Equal(Lang("System1"), Get<Text>("MessageText").text);
-		Assert.Contains("locked", Do("toggle HelpToggle"));
+		// Card help stays locked until a rewarded ad is watched to its end (skipped: nothing; failed: a message).
+		foreach (var r in new[] { ShowResult.Skipped, ShowResult.Failed })
+		{
+			Advertisement.NextResult = r;
+			Do("click Award", "wait 0.1");
+			Assert.Equal("toggle HelpToggle is locked", Runner.Exec("toggle HelpToggle"));
+		}
+		Assert.Equal(L("System1"), Txt("MessageText"));
 		Advertisement.NextResult = ShowResult.Finished;
-		Do("click Award");
-		Runner.Run(0.1f);
+		Do("click Award", "wait 0.1", "toggle HelpToggle");
 		Assert.Null(Get<Button>("Award"));
-		Assert.Equal("", Do("toggle HelpToggle"));
 		Assert.True(s.cardHelpOdul);
 		Assert.Equal(1, PlayerPrefs.GetInt("CardHelpOdulCount"));
 
 		// No user logged in: the user button opens login; a logged-in user sees his name and gets the profile.
-		Assert.Equal(Lang("CSPLoginButton"), Get<Text>("UserButton/Text").text);
-		Do("click UserButton");
-		Runner.Run(0.05f);
-		Assert.Equal(6, GameManager.Instance.Scene);
+		Assert.Equal(L("CSPLoginButton"), Txt("UserButton/Text"));
+		Do("click UserButton", "wait 0.05");
+		Assert.Equal(6, Scene);
 		s.UserId = "ayse";
 		GameManager.Instance.Scene = 1;
 		GameManager.Instance.changeScene();
-		Runner.Run(0.05f);
-		Assert.Equal("ayse", Get<Text>("UserButton/Text").text);
+		Do("wait 0.05");
+		Assert.Equal("ayse", Txt("UserButton/Text"));
 		Assert.True(s.esliMi && s.blofluMu);
-		Do("click UserButton");
-		Runner.Run(0.05f);
-		Assert.Equal(7, GameManager.Instance.Scene);
-		Assert.Equal(1, GameManager.Instance.OldScene);
+		Do("click UserButton", "wait 0.05");
+		Assert.Equal((7, 1), (Scene, GameManager.Instance.OldScene));
 
 		// The help bought is spent by starting a game.
 		GameManager.Instance.Scene = 1;
 		GameManager.Instance.changeScene();
-		Runner.Run(0.05f);
-		Do("toggle HelpToggle");
-		Do("click GameButton");
-		Runner.Run(0.05f);
-		Assert.Equal(5, GameManager.Instance.Scene);
+		Do("wait 0.05", "toggle HelpToggle", "click GameButton", "wait 0.05");
+		Assert.Equal(5, Scene);
 		Assert.NotNull(Get<SingleGameManager>());
 		Assert.Equal(0, PlayerPrefs.GetInt("CardHelpOdulCount"));
 	}
@@ -164,27 +119,19 @@ public class SingleGameTests : IDisposable
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
 		UnityEngine.Random.InitState(12);
 		ToSetup();
-		Do("toggle BlofToggle");
-		Do("click Award");
-		Runner.Run(0.1f);
-		Do("toggle HelpToggle");
-		Do("click GameButton");
-		Runner.Run(0.05f);
+		Do("toggle BlofToggle", "click Award", "wait 0.1", "toggle HelpToggle", "click GameButton", "wait 0.05");
 		var masa = Get<Masa>();
 		var game = Get<SingleGameManager>();
 		var human = (HumanGamer)masa.gamers[0];
 		var cpu = masa.gamers[1];
 		Assert.Equal(2, masa.gamers.Length);
-		Assert.Equal(Lang("CSPScoreLimit") + " : 16", Get<Text>("ScoreLimit").text);
+		Assert.Equal(L("CSPScoreLimit") + " : 16", Txt("ScoreLimit"));
 
 		// Pause: Escape shows the pause screen, cancel returns to the game; the sound button mutes.
-		Do("key Escape");
-		Runner.Run(0.05f);
-		Assert.True(game.pauseScreen.activeSelf);
-		Assert.True(GameManager.Instance.Pause);
+		Do("key Escape", "wait 0.05");
+		Assert.True(game.pauseScreen.activeSelf && GameManager.Instance.Pause);
 		Do("click CancelButton");
-		Assert.False(game.pauseScreen.activeSelf);
-		Assert.False(GameManager.Instance.Pause);
+		Assert.False(game.pauseScreen.activeSelf || GameManager.Instance.Pause);
 		Do("click SesButton");
 		Assert.True(GameManager.Settings.Mute);
 		Assert.Equal("GameItems_28", Get<Image>("SesButton").sprite.name);
@@ -200,7 +147,7 @@ public class SingleGameTests : IDisposable
 				var p = tiles[guesses % 2].position;
 				if (tiles.All(t => t.position.y < 0.65f))
 				{
-					Assert.Equal(Lang("Guess" + (guesses % 2 + 1)), tiles[guesses % 2].Find("KaroCanvas").Find("GuessText").GetComponent<Text>().text);
+					Assert.Equal(L("Guess" + (guesses % 2 + 1)), tiles[guesses % 2].Find("KaroCanvas").Find("GuessText").GetComponent<Text>().text);
 					Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
 					guesses++;
 				}
@@ -225,20 +172,15 @@ public class SingleGameTests : IDisposable
 		Assert.True(game.sonucScreen.activeSelf);
 		Assert.True(masa.KupaPuan >= 16 || masa.MacaPuan >= 16);
 		Assert.True(plays >= 24 && bluffs > 0 && guesses > 0 && helped > 0, $"{plays} {bluffs} {guesses} {helped}");
-		Assert.Equal(masa.KupaPuan.ToString(), Get<Text>("KupaScore").text);
+		Assert.Equal(masa.KupaPuan.ToString(), Txt("KupaScore"));
 		bool won = masa.KupaPuan >= masa.MacaPuan;
-		Assert.Equal(Lang(won ? "MasaMessage2" : "MasaMessage6"), Get<Text>("SonucImage/Baslik").text);
+		Assert.Equal(L(won ? "MasaMessage2" : "MasaMessage6"), Txt("SonucImage/Baslik"));
 
 		// The score goes to the web service; its total and the ratings come back.
-		var total = Get<Text>("ToplamPuan");
-		for (int i = 0; i < 500 && Get<Text>("YillikText").text == ""; i++)
-		{
-			System.Threading.Thread.Sleep(10);
-			Runner.Run(0.05f);
-		}
+		Until(() => Txt("YillikText") != "");
 		int pisti = Math.Abs(human.pistiSayisi - cpu.pistiSayisi), jacks = Math.Abs(human.doublePistiSayisi - cpu.doublePistiSayisi);
-		Assert.Equal((10 * (won ? 1 : -1) + pisti + 2 * jacks).ToString(), total.text);
-		Assert.Equal(Lang("Rating1") + " : 1", Get<Text>("YillikText").text);
+		Assert.Equal((10 * (won ? 1 : -1) + pisti + 2 * jacks).ToString(), Txt("ToplamPuan"));
+		Assert.Equal(L("Rating1") + " : 1", Txt("YillikText"));
 		Assert.Equal(0, PlayerPrefs.GetInt("offlineSonuc"));
 		Assert.Equal(won, Get<Button>("RateButton") != null);
 		if (won)
@@ -246,9 +188,8 @@ public class SingleGameTests : IDisposable
 			Do("click RateButton");
 			Assert.Equal(1, PlayerPrefs.GetInt("rated"));
 		}
-		Do("click SonucImage/OKButton");
-		Runner.Run(0.05f);
-		Assert.Equal(1, GameManager.Instance.Scene);
+		Do("click SonucImage/OKButton", "wait 0.05");
+		Assert.Equal(1, Scene);
 	}
 
 	[Fact]
@@ -381,7 +322,7 @@ public class SingleGameTests : IDisposable
 		human.setGuess(0);
 		cpu.OnEvent(EVENT_TYPE.GUESSED, human);
 		Assert.Equal(-10, masa.MacaPuan);
-		Assert.Equal("-10", Get<Text>("MacaScore").text);
+		Assert.Equal("-10", Txt("MacaScore"));
 		Assert.Equal("Cards1_9", bluffCard.GetComponent<SpriteRenderer>().sprite.name);
 		Assert.False(masa.BluffMode || cpu.BlofYaptimi);
 		Assert.Equal(2, masa.masaDeck.Count);
@@ -414,10 +355,10 @@ public class SingleGameTests : IDisposable
 		masa.masaDeck = Pile(C(masa, 13), C(masa, 4), C(masa, 5));
 		Deal(24, 23);
 		masa.CardSayi = 8;
-		for (int i = 0; i < 100 && masa.elSayisi < 3; i++) Runner.Run(0.05f);
+		Until(() => masa.elSayisi == 3, 5);
 		Assert.Equal(1 + 3, masa.MacaPuan);
 		Assert.Equal(0, masa.KupaPuan);
-		Assert.Equal("4", Get<Text>("MacaScore").text);
+		Assert.Equal("4", Txt("MacaScore"));
 		Assert.Equal(3, masa.elSayisi);
 		Assert.False(Get<SingleGameManager>().sonucScreen.activeSelf);
 	}
@@ -440,8 +381,11 @@ public class SingleGameTests : IDisposable
 		Assert.Equal(-8, masa.KupaPuan);
 		masa.PuanSil(1);
 		Assert.Equal(-8, masa.MacaPuan);
-		Assert.Equal("-8", Get<Text>("KupaScore").text);
+		Assert.Equal("-8", Txt("KupaScore"));
 		// The score of the last taker's side moves beside him.
 		Assert.Equal(-1.53f, Get<Text>("MacaScore").transform.position.x, 2);
+		// The pause screen's OK leaves for the menu.
+		Do("key Escape", "wait 0.05", "click PauseImage/OKButton", "wait 0.1");
+		Assert.Equal(0, Scene);
 	}
 }

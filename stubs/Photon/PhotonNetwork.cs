@@ -25,7 +25,7 @@ public static class PhotonNetwork
 	public static int countOfPlayers { get; private set; }
 	public static int countOfPlayersInRooms { get; private set; }
 	public static Room room { get; private set; }
-	public static PhotonPlayer player { get; private set; } = new PhotonPlayer { ID = -1 };
+	public static PhotonPlayer player { get; } = new PhotonPlayer { ID = -1 };
 
 	/// <summary>True in a room when the local player has the lowest actor number there.</summary>
 	public static bool isMasterClient => room != null && players.Count > 0 && player.ID == players.Min(p => p.ID);
@@ -105,11 +105,10 @@ public static class PhotonNetwork
 		return Send(new JsonObject { ["op"] = "leave" });
 	}
 
-	/// <summary>Merges into the local player's properties (a null value removes the key; null clears all), and tells the server when connected.</summary>
+	/// <summary>Merges into the local player's properties (a null value removes the key), and tells the server when connected.</summary>
 	public static void SetPlayerCustomProperties(Hashtable customProperties)
 	{
-		if (customProperties == null) player.customProperties = new Hashtable();
-		else Merge(player.customProperties, customProperties);
+		Merge(player.customProperties, customProperties);
 		Send(new JsonObject { ["op"] = "setprops", ["props"] = EncodeProps(customProperties) });
 	}
 
@@ -325,20 +324,16 @@ public static class PhotonNetwork
 			else into[kv.Key] = kv.Value;
 	}
 
-	// Typed values on the wire: [tag, value] with n null, o bool, b byte, i int, l long, s string, y byte[] (base64),
-	// h Hashtable (a list of [key, value] pairs, both typed).
+	// Typed values on the wire (the kinds the game sends): [tag, value] with n null, b byte, i int, s string, y byte[] (base64).
 	static JsonNode Encode(object v)
 	{
 		switch (v)
 		{
 			case null: return new JsonArray("n");
-			case bool x: return new JsonArray("o", x);
 			case byte x: return new JsonArray("b", (int)x);
 			case int x: return new JsonArray("i", x);
-			case long x: return new JsonArray("l", x);
 			case string x: return new JsonArray("s", x);
 			case byte[] x: return new JsonArray("y", Convert.ToBase64String(x));
-			case Hashtable x: return new JsonArray("h", EncodeProps(x));
 			default: throw new ArgumentException("Photon stand-in cannot send a " + v.GetType());
 		}
 	}
@@ -347,13 +342,10 @@ public static class PhotonNetwork
 	{
 		switch ((string)n[0])
 		{
-			case "o": return (bool)n[1];
 			case "b": return (byte)(int)n[1];
 			case "i": return (int)n[1];
-			case "l": return (long)n[1];
 			case "s": return (string)n[1];
 			case "y": return Convert.FromBase64String((string)n[1]);
-			case "h": return DecodeProps(n[1]);
 			default: return null;
 		}
 	}

@@ -3,7 +3,7 @@
 using System;
 using ExitGames.Client.Photon;
 
-public enum PhotonTargets { All = 0, Others = 1, MasterClient = 2, AllBuffered = 3, OthersBuffered = 4 }
+public enum PhotonTargets { All = 0, MasterClient = 2, AllBuffered = 3, OthersBuffered = 4 }
 
 public enum DisconnectCause { ExceptionOnConnect = 1023 }
 

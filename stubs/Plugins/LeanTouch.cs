@@ -7,12 +7,9 @@ namespace Lean.Touch
 {
 	public class LeanFinger
 	{
-		public Vector2 WorldPoint;
+		internal Vector2 WorldPoint;
 
-		public Vector3 GetWorldPosition(float distance)
-		{
-			return new Vector3(WorldPoint.x, WorldPoint.y, 0f);
-		}
+		public Vector3 GetWorldPosition(float distance) => WorldPoint;
 	}
 
 	public static class LeanTouch

@@ -12,9 +12,9 @@ namespace SmartLocalization
 	public class SmartCultureInfo
 	{
 		public string languageCode;
-		public string englishName;
+		internal string englishName;
 
-		public SmartCultureInfo(string languageCode, string englishName)
+		internal SmartCultureInfo(string languageCode, string englishName)
 		{
 			this.languageCode = languageCode;
 			this.englishName = englishName;

@@ -6,7 +6,7 @@ namespace StartApp
 	public static class StartAppWrapper
 	{
 		public enum BannerType { AUTOMATIC }
-		public enum BannerPosition { TOP, BOTTOM }
+		public enum BannerPosition { TOP }
 
 		public static void addBanner(BannerType type, BannerPosition position)
 		{

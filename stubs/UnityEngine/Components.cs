@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components and assets: sprites, renderers, audio, 2D physics, camera.
-using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,23 +27,21 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component { public bool isKinematic; }
 
+	/// <summary>A unit box around the object, scaled with it.</summary>
 	public class BoxCollider2D : Behaviour
 	{
-		internal Vector2 size = new Vector2(1, 1), offset;
-
 		internal bool Holds(Vector2 p)
 		{
 			Transform t = transform;
 			Vector3 l = t.InverseTransformPoint(new Vector3(p.x, p.y, t.position.z));
-			return System.Math.Abs(l.x - offset.x) <= size.x / 2 && System.Math.Abs(l.y - offset.y) <= size.y / 2;
+			return System.Math.Abs(l.x) <= 0.5f && System.Math.Abs(l.y) <= 0.5f;
 		}
 	}
 
+	/// <summary>Only held (set from an int); nothing reads it.</summary>
 	public struct LayerMask
 	{
-		public int value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-		public static implicit operator int(LayerMask m) => m.value;
+		public static implicit operator LayerMask(int v) => default;
 	}
 
 	public struct RaycastHit2D
@@ -54,12 +52,8 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		/// <summary>With a zero direction this is a point query: every enabled box collider on an active object holding the point.</summary>
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
-		{
-			var hits = new List<RaycastHit2D>();
-			foreach (BoxCollider2D c in Engine.Hit(origin)) hits.Add(new RaycastHit2D { collider = c });
-			return hits.ToArray();
-		}
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) =>
+			Engine.Hit(origin).Select(c => new RaycastHit2D { collider = c }).ToArray();
 	}
 
 	/// <summary>The camera maps screen to world 1:1.</summary>

@@ -21,7 +21,7 @@ namespace UnityEngine
 		static readonly List<BoxCollider2D> colliders = new List<BoxCollider2D>();
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<(MonoBehaviour b, MethodInfo m, double at)> invokes = new List<(MonoBehaviour, MethodInfo, double)>();
-		static readonly List<(Object o, double at)> doomed = new List<(Object, double)>();
+		static readonly List<Object> doomed = new List<Object>();
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		static bool building, anyDestroyed;
 		static int pendingScene = -1, frame;
@@ -59,7 +59,6 @@ namespace UnityEngine
 
 		public static void SendToAll(string method, params object[] args)
 		{
-			args ??= new object[0];
 			int n = behaviours.Count;
 			for (int i = 0; i < n; i++)
 			{
@@ -67,16 +66,13 @@ namespace UnityEngine
 				if (b.destroyed || !b.awoken || !b.isActiveAndEnabled) continue;
 				MethodInfo m = Find(b.GetType(), method, args.Length);
 				if (m == null) continue;
-				int pc = m.GetParameters().Length;
-				object[] a = pc == args.Length ? args : pc == 0 ? null : Enumerable.Range(0, pc).Select(k => k < args.Length ? args[k] : null).ToArray();
-				Call(b, m, a);
+				Call(b, m, m.GetParameters().Length == 0 ? null : args);
 			}
 		}
 
 		public static void Frame(float dt)
 		{
 			frame++;
-			Input.held.Clear();
 			Input.held.UnionWith(keys);
 			keys.Clear();
 			Time.now += dt;
@@ -101,15 +97,9 @@ namespace UnityEngine
 				Coroutine c = routines[i];
 				if (!c.done && c.frame != frame && Ready(c)) Step(c);
 			}
-			Each(m => m.LateUpdate);
 			if (BetweenFrames != null) foreach (Delegate d in BetweenFrames.GetInvocationList()) Guard(d, (Action)d);
-			for (int i = 0; i < doomed.Count; i++)
-			{
-				var (o, at) = doomed[i];
-				if (at > Time.now + 1e-9) continue;
-				doomed.RemoveAt(i--);
-				DestroyNow(o);
-			}
+			for (int i = 0; i < doomed.Count; i++) DestroyNow(doomed[i]);
+			doomed.Clear();
 			if (pendingScene >= 0)
 			{
 				int n = pendingScene;
@@ -137,7 +127,7 @@ namespace UnityEngine
 
 		internal sealed class Messages
 		{
-			public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnMouseDown;
+			public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, OnDisable, OnMouseDown;
 		}
 		static readonly Dictionary<Type, Messages> msgCache = new Dictionary<Type, Messages>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> findCache = new Dictionary<(Type, string, int), MethodInfo>();
@@ -156,7 +146,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The method of that name on the most derived type declaring it, any access; among overloads the
-		/// one taking argc parameters, else one taking none, else the first.</summary>
+		/// one taking argc parameters, else one taking none.</summary>
 		static MethodInfo Find(Type t, string name, int argc)
 		{
 			if (findCache.TryGetValue((t, name, argc), out MethodInfo r)) return r;
@@ -165,7 +155,7 @@ namespace UnityEngine
 				MethodInfo[] ms = k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(x => x.Name == name && !x.IsGenericMethodDefinition).ToArray();
 				if (ms.Length > 0)
-					r = ms.FirstOrDefault(x => x.GetParameters().Length == argc) ?? ms.FirstOrDefault(x => x.GetParameters().Length == 0) ?? ms[0];
+					r = ms.FirstOrDefault(x => x.GetParameters().Length == argc) ?? ms.FirstOrDefault(x => x.GetParameters().Length == 0);
 			}
 			return findCache[(t, name, argc)] = r;
 		}
@@ -273,19 +263,11 @@ namespace UnityEngine
 			else Sleep(b);
 		}
 
-		internal static void KeepOnLoad(Object o)
-		{
-			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
-			if (g == null) return;
-			while (g.transform.parentT != null) g = g.transform.parentT.go;
-			g.keep = true;
-		}
-
 		// ---- destroy ----
 
-		internal static void DestroyLater(Object o, float t)
+		internal static void DestroyLater(Object o)
 		{
-			if (!(o is null) && !o.destroyed) doomed.Add((o, Time.now + t));
+			if (!(o is null) && !o.destroyed) doomed.Add(o);
 		}
 
 		static void DestroyNow(Object o)
@@ -296,18 +278,13 @@ namespace UnityEngine
 				var list = new List<MonoBehaviour>();
 				Collect(g, list);
 				foreach (MonoBehaviour b in list) Sleep(b);
-				foreach (MonoBehaviour b in list) if (b.awoken && !b.destroyed) Call(b, M(b).OnDestroy);
 				g.transform.parentT?.children.Remove(g.transform);
 				g.transform.parentT = null;
 				Kill(g, true);
 			}
 			else if (o is Component c && !(c is Transform))
 			{
-				if (c is MonoBehaviour b)
-				{
-					Sleep(b);
-					if (b.awoken) Call(b, M(b).OnDestroy);
-				}
+				if (c is MonoBehaviour b) Sleep(b);
 				c.gameObject.components.Remove(c);
 				c.destroyed = anyDestroyed = true;
 			}
@@ -346,7 +323,7 @@ namespace UnityEngine
 			switch (c.wait)
 			{
 				case WaitForSeconds _: return Time.now + 1e-9 >= c.until;
-				case WWW w: return w.isDone;
+				case WWW w: return w.done;
 				case Coroutine other: return other.done;
 				default: return true;
 			}
@@ -384,20 +361,14 @@ namespace UnityEngine
 
 		// ---- raycast ----
 
-		internal static IEnumerable<BoxCollider2D> Hit(Vector2 p)
-		{
-			var r = new List<BoxCollider2D>();
-			foreach (BoxCollider2D c in colliders)
-				if (!c.destroyed && c.on && c.gameObject.activeInHierarchy && c.Holds(p)) r.Add(c);
-			return r;
-		}
+		internal static List<BoxCollider2D> Hit(Vector2 p) =>
+			colliders.Where(c => !c.destroyed && c.on && c.gameObject.activeInHierarchy && c.Holds(p)).ToList();
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, Vector3 pos, Quaternion rot, bool place = false)
+		internal static Object Clone(Object original, Vector3 pos, Quaternion rot, bool place)
 		{
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			GameObject src = original as GameObject ?? throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component from, Component to)>();
 			GameObject copy = CloneTree(src, map, pairs);
@@ -414,7 +385,7 @@ namespace UnityEngine
 				Collect(copy, list);
 				foreach (MonoBehaviour b in list) Wake(b);
 			}
-			return map[original];
+			return copy;
 		}
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
@@ -483,7 +454,12 @@ namespace UnityEngine
 				case Object o: return map.TryGetValue(o, out Object m) ? m : o;
 				case string _: return v;
 				case ValueType _: return v;
-				case UnityEvent e: return new UnityEvent { calls = e.calls.Select(d => Rebind(d, map)).ToList() };
+				case UnityEventBase e:
+					{
+						var n = (UnityEventBase)Activator.CreateInstance(v.GetType());
+						n.calls.AddRange(e.calls.Select(d => Rebind(d, map, 0)));
+						return n;
+					}
 				case Array a when a.Rank == 1:
 					{
 						Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -497,22 +473,12 @@ namespace UnityEngine
 						return n;
 					}
 			}
-			Type t = v.GetType();
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnityEvent<>))
-			{
-				object n = Activator.CreateInstance(t);
-				FieldInfo cf = t.GetField("calls", BindingFlags.Instance | BindingFlags.NonPublic);
-				IList dst = (IList)cf.GetValue(n);
-				foreach (Delegate d in (IList)cf.GetValue(v)) dst.Add(Rebind(d, map));
-				return n;
-			}
 			return Skip;
 		}
 
 		/// <summary>A listener bound to an object of the cloned hierarchy (directly, or through a lambda's captured
 		/// variables) is bound to its clone, as Unity's wired (persistent) listeners are.</summary>
-		static T Rebind<T>(T d, Dictionary<Object, Object> map) where T : Delegate => (T)RebindAny(d, map, 0);
-		static Delegate RebindAny(Delegate d, Dictionary<Object, Object> map, int depth)
+		static Delegate Rebind(Delegate d, Dictionary<Object, Object> map, int depth)
 		{
 			object target = d.Target;
 			if (target is Object o) return map.TryGetValue(o, out Object m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d;
@@ -522,7 +488,7 @@ namespace UnityEngine
 			{
 				object v = f.GetValue(target), n = v;
 				if (v is Object fo && map.TryGetValue(fo, out Object fm)) n = fm;
-				else if (v is Delegate fd) n = RebindAny(fd, map, depth + 1);
+				else if (v is Delegate fd) n = Rebind(fd, map, depth + 1);
 				if (n == v) continue;
 				copy ??= typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
 				f.SetValue(copy, n);

@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal bool destroyed;
 		internal string _name = "";
 
-		public virtual string name { get => _name; set => _name = value; }
+		public virtual string name => _name;
 
 		// A destroyed object equals null, as in Unity.
 		static bool Dead(Object o) => o is null || o.destroyed;
@@ -18,15 +18,12 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public override bool Equals(object o) => o is Object ob ? this == ob : o == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
-		public override string ToString() => name + " (" + GetType().Name + ")";
 
-		public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0);
-		public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
-		public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
+		public static void Destroy(Object obj) => Engine.DestroyLater(obj);
+		public static void DontDestroyOnLoad(Object target) { if (target is GameObject g) g.keep = true; }
 
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, default, default);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, position, rotation, true);
-		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, default, default);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation, true);
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, default, default, false);
 	}
 
 	public class GameObject : Object
@@ -36,7 +33,6 @@ namespace UnityEngine
 		public Transform transform { get; }
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			_name = name;
@@ -47,7 +43,7 @@ namespace UnityEngine
 		}
 
 		public bool activeSelf => self;
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get
 			{
@@ -109,8 +105,8 @@ namespace UnityEngine
 		internal GameObject go;
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
-		public override string name { get => go?._name; set { if (go != null) go._name = value; } }
-		public string tag { get => go.tag; set => go.tag = value; }
+		public override string name => go?._name;
+		public string tag => go.tag;
 		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T[] GetComponents<T>() => go.GetComponents<T>();

@@ -19,10 +19,8 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static ShowResult NextResult { get; set; } = ShowResult.Finished;
-		public static bool IsReady() => true;
-		public static bool IsReady(string placementId) => true;
-		public static void Show() => Show(null, null);
-		public static void Show(string placementId, ShowOptions options)
+		public static bool IsReady(string placementId = null) => true;
+		public static void Show(string placementId = null, ShowOptions options = null)
 		{
 			Console.WriteLine("Ad shown" + (placementId == null ? "" : ": " + placementId));
 			options?.resultCallback?.Invoke(NextResult);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -13,7 +14,7 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, BackQuote = 96 }
+	public enum KeyCode { Escape = 27, BackQuote = 96 }
 
 	public static class Input
 	{
@@ -62,20 +63,15 @@ namespace UnityEngine
 	/// <summary>No art or sound files: blank placeholders named after what was asked for.</summary>
 	public static class Resources
 	{
-		static readonly Dictionary<string, Object[]> sheets = new Dictionary<string, Object[]>();
+		static readonly Dictionary<string, Sprite[]> sheets = new Dictionary<string, Sprite[]>();
 		static readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
 
+		/// <summary>Sprites only (the game loads no other kind): GameItems has 64, the Cards sheets 13 each.</summary>
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			if (typeof(T) != typeof(Sprite)) return new T[0];
-			if (!sheets.TryGetValue(path, out Object[] s))
-			{
-				int n = path == "GameItems" ? 64 : path.StartsWith("Cards") ? 13 : 16;
-				s = new Object[n];
-				for (int i = 0; i < n; i++) s[i] = new Sprite(path + "_" + i);
-				sheets[path] = s;
-			}
-			return Array.ConvertAll(s, o => (T)o);
+			if (!sheets.TryGetValue(path, out Sprite[] s))
+				sheets[path] = s = Enumerable.Range(0, path == "GameItems" ? 64 : 13).Select(i => new Sprite(path + "_" + i)).ToArray();
+			return (T[])s.Clone();
 		}
 
 		public static Object Load(string path)
@@ -135,9 +131,9 @@ namespace UnityEngine
 		public static void SetInt(string key, int v) => Set(key, v);
 		public static void SetFloat(string key, float v) => Set(key, v);
 		public static void SetString(string key, string v) => Set(key, v ?? "");
-		public static int GetInt(string key, int def = 0) => Data.TryGetValue(key, out object v) && v is int i ? i : def;
-		public static float GetFloat(string key, float def = 0) => Data.TryGetValue(key, out object v) && v is float f ? f : def;
-		public static string GetString(string key, string def = "") => Data.TryGetValue(key, out object v) && v is string s ? s : def;
+		public static int GetInt(string key) => Data.TryGetValue(key, out object v) && v is int i ? i : 0;
+		public static float GetFloat(string key) => Data.TryGetValue(key, out object v) && v is float f ? f : 0;
+		public static string GetString(string key) => Data.TryGetValue(key, out object v) && v is string s ? s : "";
 
 		public static void Save()
 		{

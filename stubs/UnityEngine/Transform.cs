@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { World }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -39,9 +39,12 @@ namespace UnityEngine
 		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = parentT == null ? p : parentT.InverseTransformPoint(p);
-			v = Quaternion.Inverse(lrot) * (v - lpos);
-			static float D(float a, float s) => s == 0 ? 0 : a / s;
-			return new Vector3(D(v.x, lscale.x), D(v.y, lscale.y), D(v.z, lscale.z));
+			return Unscale(Quaternion.Inverse(lrot) * (v - lpos), lscale);
+		}
+		static Vector3 Unscale(Vector3 v, Vector3 s)
+		{
+			static float D(float a, float b) => b == 0 ? 0 : a / b;
+			return new Vector3(D(v.x, s.x), D(v.y, s.y), D(v.z, s.z));
 		}
 
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -58,34 +61,17 @@ namespace UnityEngine
 			{
 				position = wp;
 				rotation = wr;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				static float D(float a, float s) => s == 0 ? 0 : a / s;
-				lscale = new Vector3(D(ws.x, ps.x), D(ws.y, ps.y), D(ws.z, ps.z));
+				lscale = p == null ? ws : Unscale(ws, p.lossyScale);
 			}
 			Engine.ActiveChanged(go, was);
 		}
 
-		/// <summary>A direct child by name (or a path "a/b"); inactive ones included.</summary>
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform hit = null;
-				foreach (Transform c in t.children) if (!c.destroyed && c.go._name == part) { hit = c; break; }
-				if (hit == null) return null;
-				t = hit;
-			}
-			return t;
-		}
+		/// <summary>A direct child by name, inactive ones included.</summary>
+		public Transform Find(string n) => children.Find(c => !c.destroyed && c.go._name == n);
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void Rotate(Vector3 eulers) => localRotation = lrot * Quaternion.Euler(eulers);
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			var v = new Vector3(x, y, z);
-			position += relativeTo == Space.World ? v : rotation * v;
-		}
+		public void Translate(float x, float y, float z, Space relativeTo) => position += new Vector3(x, y, z);
 	}
 
 	public class RectTransform : Transform

@@ -1,27 +1,23 @@
 // Stand-in for Unity's UnityEngine.UI widgets and UnityEngine.Events: state and events only, nothing drawn.
 // A listener that throws is logged to stderr and the others still run (Unity's event system logs and goes on).
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
+	public abstract class UnityEventBase { internal readonly List<Delegate> calls = new List<Delegate>(); }
 
-	public class UnityEvent
+	public class UnityEvent : UnityEventBase
 	{
-		internal List<UnityAction> calls = new List<UnityAction>();
-		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (UnityAction a in calls.ToArray()) Engine.Guard(a, () => a()); }
+		public void AddListener(Action call) => calls.Add(call);
+		public void Invoke() { foreach (Action a in calls.ToArray()) Engine.Guard(a, a); }
 	}
 
-	public class UnityEvent<T0>
+	public class UnityEvent<T0> : UnityEventBase
 	{
-		internal List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) Engine.Guard(a, () => a(arg0)); }
+		public void AddListener(Action<T0> call) => calls.Add(call);
+		public void Invoke(T0 arg0) { foreach (Action<T0> a in calls.ToArray()) Engine.Guard(a, () => a(arg0)); }
 	}
 }
 
@@ -61,15 +57,15 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		float v;
-		public float minValue, maxValue = 1;
+		public float maxValue = 1;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
-		/// <summary>Clamped to [minValue, maxValue]; a change fires onValueChanged.</summary>
+		/// <summary>Clamped to [0, maxValue]; a change fires onValueChanged.</summary>
 		public float value
 		{
 			get => v;
 			set
 			{
-				float n = System.Math.Clamp(value, minValue, System.Math.Max(minValue, maxValue));
+				float n = Math.Clamp(value, 0, Math.Max(0, maxValue));
 				if (n == v) return;
 				v = n;
 				onValueChanged.Invoke(n);

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class WWW
 	{
 		static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
-		volatile bool done;
+		internal volatile bool done;
 		string err, body = "";
 
 		public WWW(string url)
@@ -42,7 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone => done;
 		/// <summary>Null on success, else a message (also for a non-2xx answer).</summary>
 		public string error => done ? err : null;
 		public string text => done ? body : "";
