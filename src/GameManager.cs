@@ -3,8 +3,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The one persistent object (DontDestroyOnLoad), made by scene 0. Its object carries GameSettings,
-/// WebServiceURL, GameManager, EventManager and an AudioSource for the music; any of the others that is
-/// missing is added here in Awake. A second copy, brought when scene 0 is loaded again, destroys itself.
+/// WebServiceURL, GameManager, EventManager and an AudioSource for the music. A second copy, brought when scene 0 is loaded again, destroys itself.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -32,22 +31,12 @@ public class GameManager : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 
 		// The components are looked up, not used, here: their own Awake may not have run yet.
-		Settings = Bilesen<GameSettings>();
-		WebUrl = Bilesen<WebServiceURL>();
-		Events = Bilesen<EventManager>();
-		music = Bilesen<AudioSource>();
+		Settings = GetComponent<GameSettings>();
+		WebUrl = GetComponent<WebServiceURL>();
+		Events = GetComponent<EventManager>();
+		music = GetComponent<AudioSource>();
 		music.playOnAwake = false;
 		music.loop = true;
-	}
-
-	private T Bilesen<T>() where T : Component
-	{
-		T component = GetComponent<T>();
-		if (component == null)
-		{
-			component = gameObject.AddComponent<T>();
-		}
-		return component;
 	}
 
 	void Start()
