@@ -1,7 +1,6 @@
 // Console player: scene 10, the online game (MultiGameManager with its PhotonView): score labels, sound and back
 // buttons, the result, pause and chat screens and the hourglass; the table comes from the shared prefab (Prefabs.Masa).
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace PishtiPlayer
 {
