@@ -88,7 +88,7 @@ abstract public class Gamer : MonoBehaviour, IListener
         soundSource.loop = false;
         soundSource.volume = GameManager.Settings.Volume;
         // Listeners are registered once per object here; CARD_OK, GAMER_CARD_TOPLADIM and GUESSED
-        // are added later on each play, collect or bubble.
+        // are added later on each play, collect or bluff.
         GameManager.Events.AddListener(EVENT_TYPE.GAMER_SIRA, this);
         GameManager.Events.AddListener(EVENT_TYPE.CARD_AT, this);
         GameManager.Events.AddListener(EVENT_TYPE.GUESS, this);       
@@ -451,6 +451,9 @@ abstract public class Gamer : MonoBehaviour, IListener
     /// </summary>
     IEnumerator putBlof()
     {
+        // Only the seat that bluffed waits for the guess; it listens from the start of its bubble.
+        if (BlofYaptimi)
+            GameManager.Events.AddListener(EVENT_TYPE.GUESSED, this);
         float alpha = 0.1f;
         float scale = 0.2f / 1000.0f;
         while (alpha < 1)
@@ -462,7 +465,6 @@ abstract public class Gamer : MonoBehaviour, IListener
             scale += 0.5f / 1000.0f;
             yield return new WaitForSeconds(0.1f);
         }
-        GameManager.Events.AddListener(EVENT_TYPE.GUESSED, this);
     }
 
     public void removeBlof()

@@ -17,6 +17,8 @@ public class HumanGamer : Gamer, IListener
     private Card helpCard;
     public bool isDisconnected = false;
     int latedID;
+    // Set when this table gives the seat its turn; a play from another table waits for it.
+    private bool siraGeldi;
 
     public Card card;
     private Card oynananCard;
@@ -285,22 +287,7 @@ public class HumanGamer : Gamer, IListener
     {
         if (pishtiPlayer.ID == _ID)
         {
-            int gelenKartYeri = cardBul(_cardNo);
-            if (gelenKartYeri != -1)
-            {
-                if (bloffMode == 1)
-                {
-                    masa.BluffMode = true;
-                    BlofYaptimi = true;
-                    makeBlof(languageManager.GetTextValue("Guess2"));
-                }
-                else
-                {
-                    BlofYaptimi = false;
-                }
-                card = el[gelenKartYeri].GetComponent<Card>();
-                StartCoroutine(siraSendeIseOyna(gelenKartYeri));
-            }
+            StartCoroutine(siraSendeIseOyna(_cardNo, bloffMode));
         }
     }
 
@@ -308,26 +295,55 @@ public class HumanGamer : Gamer, IListener
     {
         if (pishtiPlayer.ID == _ID)
         {
-            blofKarar = (_blofKarar == 1 ? true : false);
-            kartlariTopla = (_kartlariTopla == 1 ? true : false);
-            makeGuess();
-            setGuess((blofKarar ? 0 : 1));
+            StartCoroutine(tahminSendeIseYap(_blofKarar, _kartlariTopla));
         }
     }
 
-
-
-    private IEnumerator siraSendeIseOyna(int at)
+    // A guess from another table is made when this table asks the seat for it (Hamle 5).
+    private IEnumerator tahminSendeIseYap(byte _blofKarar, byte _kartlariTopla)
     {
-        while (!siraBende)
+        while (hamle != 5)
         {
             yield return null;
         }
+        hamle = 6;
         siraBende = false;
         _slider.value = 0;
         slider.SetActive(false);
-        helpCard = null;
-        CardAt(at);
+        blofKarar = (_blofKarar == 1 ? true : false);
+        kartlariTopla = (_kartlariTopla == 1 ? true : false);
+        makeGuess();
+        setGuess((blofKarar ? 0 : 1));
+    }
+
+    // A play from another table is judged against this table only when its turn has come here.
+    private IEnumerator siraSendeIseOyna(byte _cardNo, byte bloffMode)
+    {
+        while (!siraGeldi)
+        {
+            yield return null;
+        }
+        int at = cardBul(_cardNo);
+        if (at != -1)
+        {
+            siraGeldi = false;
+            if (bloffMode == 1)
+            {
+                masa.BluffMode = true;
+                BlofYaptimi = true;
+                makeBlof(languageManager.GetTextValue("Guess2"));
+            }
+            else
+            {
+                BlofYaptimi = false;
+            }
+            card = el[at].GetComponent<Card>();
+            siraBende = false;
+            _slider.value = 0;
+            slider.SetActive(false);
+            helpCard = null;
+            CardAt(at);
+        }
     }
 
     private void setHamle()
@@ -387,6 +403,7 @@ public class HumanGamer : Gamer, IListener
                 break;
             case EVENT_TYPE.GAMER_SIRA:
                 siraBende = true;
+                siraGeldi = true;
                 if(!GameManager.Settings.isMultiplayer || !isDisconnected)
                 {
                     if (GameManager.Settings.cardHelpOdul == true)

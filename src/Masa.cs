@@ -119,6 +119,8 @@ public class Masa : MonoBehaviour, IListener
 
     public Card yerdekiTekCard;
     public Card blofCard;
+    // The next deck from the master, kept until this table has scored its round.
+    private byte[] gelenDeck;
 
     /// <summary>
     /// Sets up the deck and table for the scene. Scene 0 is the demo with four computer players, 5
@@ -448,12 +450,19 @@ public class Masa : MonoBehaviour, IListener
 							{
 								// Online, only the master client builds the next deck and
 								// announces it. Other clients wait for DeckAl, which sets Hamle =
-								// 1 for them.
+								// 1 for them; a deck that came before this round was scored
+								// here is dealt now.
 								if(PhotonNetwork.isMasterClient)
 								{
 									DeckOlustur();
 									GameManager.Events.PostNotification(EVENT_TYPE.PHOTON_DECK_CREATED, this);
 									Hamle = 1;
+								}
+								else
+								{
+									hamle = 0;
+									if (gelenDeck != null)
+										DeckAl(gelenDeck);
 								}
 							}
 							
@@ -958,6 +967,13 @@ public class Masa : MonoBehaviour, IListener
     /// </summary>
     public void DeckAl(byte[] _deck)
     {      
+        // While a round is still being played or collected here, the deck waits for its end.
+        if (hamle != 0)
+        {
+            gelenDeck = _deck;
+            return;
+        }
+        gelenDeck = null;
         foreach (Transform child in transItemsHolder)
         {
             if (child.tag.Equals("Card"))

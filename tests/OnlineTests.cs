@@ -391,6 +391,114 @@ public class OnlineTests : PlayerTest
 		Assert.Equal(1, GameManager.Settings.masterClientNo);
 	}
 
+	/// <summary>Peers seat a room as the master's game does (the master is gamer 0, the rest in the order they enter) with
+	/// the local player as gamer `local`, then deal `deck`, changed at the given places; seat sira + 1 has the first turn.
+	/// Returns the peers by gamer number (null for the local player).</summary>
+	Peer[] Seat(int players, int local, byte sira, params (int at, int card)[] changes)
+	{
+		var seats = new Peer[players];
+		var ids = new int[players];
+		for (int i = 0; i < players; i++)
+		{
+			if (i == local)
+			{
+				JoinFromLobby(seats[0].Room);
+				ids[i] = PhotonNetwork.player.ID;
+				continue;
+			}
+			var p = seats[i] = NewPeer("p" + i, 5);
+			if (i == 0) p.Create(players, 16, true);
+			else p.Join(seats[0].Room);
+			Until(() => p.Has("joined"));
+			ids[i] = p.Actor;
+		}
+		for (int i = 1; i < players; i++) seats[0].Rpc("GamerSetup", "others", (byte)i, (byte)ids[i], sira, (byte)players);
+		for (int i = 0; i < players; i++) seats[0].Rpc("AllGamersSetup", "all", (byte)i, (byte)ids[i], (byte)5, "p" + i, (byte)2);
+		Until(() => seats[0].Rpcs("Hazirim").Count == 1);
+		var deck = Enumerable.Range(0, 52).Select(i => (byte)i).ToArray();
+		foreach (var c in changes) (deck[c.at], deck[Array.IndexOf(deck, (byte)c.card)]) = ((byte)c.card, deck[c.at]);
+		seats[0].Rpc("DeckCreate", "others", deck);
+		return seats;
+	}
+
+	/// <summary>A peer plays when its seat has the turn on the local table, as its own table would have it by then.</summary>
+	static void Plays(Peer p, HumanGamer seat, int card, bool bluff = false)
+	{
+		var masa = seat.masa;
+		Until(() => seat.siraBende && seat.slider.activeSelf && masa.gamers[(masa.Sira + masa.oyuncuSayisi - 1) % masa.oyuncuSayisi] == seat);
+		p.Rpc("CardTiklandi", "others", (byte)p.Actor, (byte)seat.pishtiPlayer.GamerNo, (byte)card, (byte)(bluff ? 1 : 0));
+		Until(() => !seat.el.Any(c => c != null && c.CardSayi == card));
+	}
+
+	[Fact]
+	public void TheNextDeckWaitsForTheLastCollection()
+	{
+		var m = Seat(2, 1, 1)[0];
+		var masa = Get<Masa>();
+		var me = (HumanGamer)masa.gamers[0];
+		var him = (HumanGamer)masa.gamers[1];
+		Until(() => masa.Hamle == 3);
+		while (masa.cardDeck.Count > 0 || masa.masaDeck.Count > 0 || me.el.Concat(him.el).Any(c => c != null))
+		{
+			Runner.Frame();
+			var table = masa.masaDeck.Count == 1 ? (Card)masa.masaDeck.Peek() : null; // no pisti claims: bluff is on
+			if (me.slider.activeSelf && me.siraBende)
+				Do("tap " + At(me.el.Where(c => c != null).OrderBy(c => table != null && c.CardSayi % 13 == table.CardSayi % 13).First().transform.position));
+			else if (him.slider.activeSelf && him.siraBende)
+				Plays(m, him, him.el.First(c => c != null).CardSayi);
+		}
+		m.Rpc("DeckCreate", "others", Enumerable.Range(0, 52).Select(i => (byte)i).ToArray()); // while the last cards fly
+		Until(() => masa.elSayisi == 2 && masa.Hamle == 3);
+		int pisti = 10 * (me.pistiSayisi + him.pistiSayisi) + 20 * (me.doublePistiSayisi + him.doublePistiSayisi);
+		Assert.Equal(13 + 3 + pisti, masa.KupaPuan + masa.MacaPuan); // the deck's points and 3 for most cards
+	}
+
+	[Fact]
+	public void ARemotePlayWaitsUntilTheTableHasCollected()
+	{
+		var m = Seat(2, 1, 0, (47, 10), (43, 23))[0]; // both hold a jack; the local player starts
+		var masa = Get<Masa>();
+		var me = (HumanGamer)masa.gamers[0];
+		var him = (HumanGamer)masa.gamers[1];
+		Until(() => me.slider.activeSelf);
+		Do("tap " + At(me.el[0].transform.position)); // the jack takes the table, slowly: the round's first collection
+		m.Rpc("CardTiklandi", "others", (byte)m.Actor, (byte)0, (byte)23, (byte)0); // his table has collected already
+		Until(() => me.slider.activeSelf);
+		Assert.Equal(new[] { 23 }, masa.masaDeck.Cast<Card>().Select(c => c.CardSayi)); // his jack lies alone on the empty table
+		Assert.Equal(0, masa.MacaPuan);
+	}
+
+	[Fact]
+	public void ACaughtBluffCostsTheBluffersTeamOnce()
+	{
+		// Gamers: 0 master, 1 a, 2 the local player, 3 b; a starts. Seen from here: b and a are the other team.
+		var p = Seat(4, 2, 0, (47, 10), (46, 1), (43, 4), (42, 5), (39, 8), (35, 23));
+		var masa = Get<Masa>();
+		HumanGamer SeatOf(int gamerNo) => (HumanGamer)masa.gamers[(gamerNo + 2) % 4];
+		var me = SeatOf(2);
+		void Guess(Peer g, int gamerNo) // caught
+		{
+			Until(() => SeatOf(gamerNo).siraBende && SeatOf(gamerNo).slider.activeSelf);
+			Runner.Run(1);
+			g.Rpc("BlofGuessed", "others", (byte)g.Actor, (byte)gamerNo, (byte)1, (byte)0);
+		}
+		Plays(p[1], SeatOf(1), 10); // a's jack takes the table
+		Until(() => me.slider.activeSelf);
+		Do("tap " + At(me.el.First(c => c != null && c.CardSayi == 4).transform.position));
+		Plays(p[3], SeatOf(3), 8, true); // b bluffs, the master catches it
+		Guess(p[0], 0);
+		Until(() => masa.MacaPuan == 5 - 10);
+		Plays(p[0], SeatOf(0), 23); // the master's jack takes the table
+		Plays(p[1], SeatOf(1), 1);
+		Until(() => me.slider.activeSelf);
+		Do("hold " + At(me.el.First(c => c != null && c.CardSayi == 5).transform.position)); // the local player bluffs, b catches it
+		Guess(p[3], 3);
+		Until(() => masa.KupaPuan < 1);
+		Runner.Run(3);
+		Assert.Equal(1 - 10, masa.KupaPuan);
+		Assert.Equal(5 - 10, masa.MacaPuan);
+	}
+
 	/// <summary>A client of the room server sending what another player's game sends (typed values as ["b",1]).</summary>
 	sealed class Peer : IDisposable
 	{

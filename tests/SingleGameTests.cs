@@ -208,6 +208,7 @@ public class SingleGameTests : PlayerTest
 		GameManager.Instance.Scene = 10;
 		masa.masaDeck.Clear();
 		masa.cardDeck.Clear();
+		masa.Hamle = 0; // the round is over: a deck that comes earlier waits for that
 		var order = Enumerable.Range(0, 52).Select(n => (byte)((n * 7) % 52)).ToArray();
 		masa.DeckAl(order);
 		var table = masa.masaDeck.Cast<Card>().Reverse().Select(c => c.CardSayi);
