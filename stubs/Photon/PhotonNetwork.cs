@@ -82,13 +82,14 @@ public static class PhotonNetwork
 		inbox.Enqueue((generation, new JsonObject { ["op"] = "disconnected" }));
 	}
 
+	/// <summary>The server names the room (the scripts pass no name).</summary>
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		if (!connected || room != null) return false;
 		var o = roomOptions ?? new RoomOptions();
 		return Send(new JsonObject
 		{
-			["op"] = "create", ["name"] = roomName, ["max"] = (int)o.maxPlayers, ["open"] = o.isOpen, ["visible"] = o.isVisible,
+			["op"] = "create", ["max"] = (int)o.maxPlayers, ["open"] = o.isOpen,
 			["props"] = EncodeProps(o.customRoomProperties), ["lobbyKeys"] = new JsonArray((o.customRoomPropertiesForLobby ?? new string[0]).Select(k => (JsonNode)k).ToArray()),
 		});
 	}
@@ -229,11 +230,10 @@ public static class PhotonNetwork
 				foreach (var p in m["room"]["players"].AsArray())
 					players.Add((int)p["id"] == player.ID ? player : ToPlayer(p));
 				room.playerCount = players.Count;
-				if ((bool)m["created"]) Engine.SendToAll("OnCreatedRoom");
 				Engine.SendToAll("OnJoinedRoom");
 				break;
 			case "joinfail":
-				Engine.SendToAll((bool)m["create"] ? "OnPhotonCreateRoomFailed" : "OnPhotonJoinRoomFailed", (object)new object[] { (short)(int)m["code"], (string)m["msg"] });
+				Engine.SendToAll("OnPhotonJoinRoomFailed");
 				break;
 			case "enter":
 				if (room == null) break;

@@ -3,9 +3,9 @@
 using System;
 using ExitGames.Client.Photon;
 
-public enum PhotonTargets { All = 0, MasterClient = 2, AllBuffered = 3, OthersBuffered = 4 }
+public enum PhotonTargets { All, MasterClient, AllBuffered, OthersBuffered }
 
-public enum DisconnectCause { ExceptionOnConnect = 1023 }
+public enum DisconnectCause { ExceptionOnConnect }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }

@@ -97,13 +97,5 @@ namespace PishtiPlayer
 			if (onChange != null) s.onValueChanged.AddListener(v => onChange(v));
 			return s;
 		}
-
-		/// <summary>A child found by a path of names ("A/B/C"), as the scripts' chains of Transform.Find do.</summary>
-		public static GameObject Child(GameObject go, string path)
-		{
-			Transform t = go.transform;
-			foreach (var n in path.Split('/')) t = t.Find(n);
-			return t.gameObject;
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Console player: the typed commands (DESIGN.md "The player"), shared by Program (real time) and the tests (fast).
+// Console player: the typed commands, shared by Program (real time) and the tests (fast).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -74,7 +74,7 @@ namespace PishtiPlayer
 					case "click":
 						var b = Pick<Button>(a[1], a.Length > 2 ? int.Parse(a[2]) : 1, out string err);
 						if (b == null) return err;
-						if (!b.enabled || !b.interactable) return "button " + a[1] + " is not interactable";
+						if (!b.enabled) return "button " + a[1] + " is not interactable";
 						b.onClick.Invoke();
 						return "";
 					case "type":
@@ -87,7 +87,7 @@ namespace PishtiPlayer
 					case "toggle":
 						var t = Pick<Toggle>(a[1], 1, out err);
 						if (t == null) return err;
-						if (!t.enabled || !t.interactable) return "toggle " + a[1] + " is locked";
+						if (!t.enabled) return "toggle " + a[1] + " is locked";
 						t.isOn = !t.isOn;
 						return "";
 					case "slide":

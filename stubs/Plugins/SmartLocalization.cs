@@ -64,7 +64,6 @@ namespace SmartLocalization
 			switch (code.Split('-')[0])
 			{
 				case "en": return "English";
-				case "tr": return "Turkish";
 				default: return code;
 			}
 		}

@@ -5,10 +5,10 @@
 // Plain rules:
 // - A connection says "hello" (name, props) and gets "welcome"; every connection then gets "counts" (players
 //   connected, players in rooms) whenever either changes.
-// - "joinlobby": the connection is a lobby member until it enters a room; members get "rooms" (every visible room:
+// - "joinlobby": the connection is a lobby member until it enters a room; members get "rooms" (every room:
 //   name, count, max, open, and only its lobby-visible properties) at once and whenever a room changes, then "lobby".
-// - "create": a room with the given options; no name gives a unique one ("Room1", "Room2", ...); an existing name
-//   fails ("joinfail", create). "join": fails when the room is gone (32758), full (32765) or closed (32764).
+// - "create": a room with the given options, under a new name ("Room1", "Room2", ...). "join": fails ("joinfail")
+//   when the player is in a room already (a second click before the answer) or the room is gone, full or closed.
 // - In a room: actor numbers from 1, never reused in that room; the joiner gets "joined" (room, all players) and
 //   then the room's buffered RPCs in the order sent; the others get "enter". The master client is the lowest actor
 //   present (the clients work it out from the player list). Name and property changes go to the room ("player",
@@ -43,7 +43,7 @@ public sealed class PhotonRoomServer : IDisposable
 	{
 		public string Name;
 		public int Max, NextActor = 1;
-		public bool Open = true, Visible = true;
+		public bool Open = true;
 		public Dictionary<string, JsonNode> Props = new Dictionary<string, JsonNode>();
 		public string[] LobbyKeys = new string[0];
 		public List<Conn> Players = new List<Conn>();
@@ -141,11 +141,9 @@ public sealed class PhotonRoomServer : IDisposable
 			case "join":
 				string name = (string)m["name"] ?? "";
 				rooms.TryGetValue(name, out var room);
-				if (c.Room != null) Fail(c, false, -2, "Already in a room");
-				else if (room == null) Fail(c, false, 32758, "Game does not exist");
-				else if (room.Players.Count >= room.Max && room.Max > 0) Fail(c, false, 32765, "Game full");
-				else if (!room.Open) Fail(c, false, 32764, "Game closed");
-				else Enter(c, room, false);
+				if (c.Room != null || room == null || (room.Players.Count >= room.Max && room.Max > 0) || !room.Open)
+					Send(c, new JsonObject { ["op"] = "joinfail" });
+				else Enter(c, room);
 				break;
 			case "leave":
 				LeaveRoom(c);
@@ -163,7 +161,6 @@ public sealed class PhotonRoomServer : IDisposable
 				if (c.Room == null) break;
 				Merge(c.Room.Props, m["props"] as JsonArray);
 				if (m["open"] != null) c.Room.Open = (bool)m["open"];
-				if (m["visible"] != null) c.Room.Visible = (bool)m["visible"];
 				foreach (var p in c.Room.Players) Send(p, new JsonObject { ["op"] = "room", ["room"] = RoomState(c.Room, false) });
 				SendLobbies();
 				break;
@@ -175,25 +172,20 @@ public sealed class PhotonRoomServer : IDisposable
 
 	void Create(Conn c, JsonObject m)
 	{
-		string name = (string)m["name"];
-		if (c.Room != null) { Fail(c, true, -2, "Already in a room"); return; }
-		if (name == null)
-			do name = "Room" + ++roomSeq; while (rooms.ContainsKey(name));
-		else if (rooms.ContainsKey(name)) { Fail(c, true, 32766, "A game with the specified id already exist."); return; }
+		string name = "Room" + ++roomSeq;
 		var room = new Room
 		{
 			Name = name,
 			Max = (int?)m["max"] ?? 0,
 			Open = (bool?)m["open"] ?? true,
-			Visible = (bool?)m["visible"] ?? true,
 			LobbyKeys = (m["lobbyKeys"] as JsonArray)?.Select(k => (string)k).ToArray() ?? new string[0],
 		};
 		Merge(room.Props, m["props"] as JsonArray);
 		rooms[name] = room;
-		Enter(c, room, true);
+		Enter(c, room);
 	}
 
-	void Enter(Conn c, Room room, bool created)
+	void Enter(Conn c, Room room)
 	{
 		c.InLobby = false;
 		c.Room = room;
@@ -201,7 +193,7 @@ public sealed class PhotonRoomServer : IDisposable
 		room.Players.Add(c);
 		Send(c, new JsonObject
 		{
-			["op"] = "joined", ["created"] = created, ["actor"] = c.Actor, ["room"] = RoomState(room, true),
+			["op"] = "joined", ["actor"] = c.Actor, ["room"] = RoomState(room, true),
 		});
 		foreach (var rpc in room.Buffered) Send(c, (JsonObject)rpc.DeepClone());
 		foreach (var p in room.Players)
@@ -247,11 +239,6 @@ public sealed class PhotonRoomServer : IDisposable
 			if (p != c) Send(p, new JsonObject { ["op"] = "player", ["player"] = PlayerState(c) });
 	}
 
-	void Fail(Conn c, bool create, int code, string msg)
-	{
-		Send(c, new JsonObject { ["op"] = "joinfail", ["create"] = create, ["code"] = code, ["msg"] = msg });
-	}
-
 	static void Merge(Dictionary<string, JsonNode> props, JsonArray pairs)
 	{
 		if (pairs == null) return;
@@ -272,7 +259,7 @@ public sealed class PhotonRoomServer : IDisposable
 	{
 		var o = new JsonObject
 		{
-			["name"] = r.Name, ["max"] = r.Max, ["open"] = r.Open, ["visible"] = r.Visible, ["props"] = Pairs(r.Props.Values),
+			["name"] = r.Name, ["max"] = r.Max, ["open"] = r.Open, ["props"] = Pairs(r.Props.Values),
 		};
 		if (withPlayers) o["players"] = new JsonArray(r.Players.Select(p => (JsonNode)PlayerState(p)).ToArray());
 		return o;
@@ -280,7 +267,7 @@ public sealed class PhotonRoomServer : IDisposable
 
 	JsonObject RoomList()
 	{
-		var list = rooms.Values.Where(r => r.Visible).Select(r => (JsonNode)new JsonObject
+		var list = rooms.Values.Select(r => (JsonNode)new JsonObject
 		{
 			["name"] = r.Name, ["count"] = r.Players.Count, ["max"] = r.Max, ["open"] = r.Open,
 			["props"] = Pairs(r.Props.Values.Where(p => (string)p[0][0] == "s" && r.LobbyKeys.Contains((string)p[0][1]))),

@@ -34,7 +34,7 @@ using System.Threading;
 
 public sealed class WebService : IDisposable
 {
-	public class User { public string Id, Password, Device, Question, Answer; public long Avatar; }
+	public class User { public string Id, Password, Question, Answer; public long Avatar; }
 	public class Score { public string Id, Name; public long System, Avatar, Points; public int Mode; public DateTime Time; }
 	public class Data { public Dictionary<string, User> Users = new Dictionary<string, User>(); public List<Score> Scores = new List<Score>(); public List<string> Chat = new List<string>(); }
 
@@ -114,13 +114,12 @@ public sealed class WebService : IDisposable
 				string c1 = conn ?? proxyConn ?? string.Empty;
 				bool keep = c1.Contains("close") ? false : c1.Contains("keep-alive") || parts[2] == "HTTP/1.1";
 				for (; length > 0 && s.ReadByte() >= 0; length--) { }
-				string body = parts[0] == "CONNECT" ? null : Handle(parts[1]);
-				if (parts[0] == "CONNECT") keep = false;
+				string body = Handle(parts[1]);
 				byte[] b = Encoding.UTF8.GetBytes(body ?? "Not Found");
 				string head = (body != null ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Type: " + (body != null ? "application/json" : "text/plain")
 					+ "; charset=utf-8\r\nContent-Length: " + b.Length + "\r\nConnection: " + (keep ? "keep-alive" : "close") + "\r\n\r\n";
 				s.Write(Encoding.ASCII.GetBytes(head));
-				if (parts[0] != "HEAD") s.Write(b);
+				s.Write(b);
 				s.Flush();
 				if (!keep) break;
 			}
@@ -168,7 +167,7 @@ public sealed class WebService : IDisposable
 				case "createuser":
 					if (Key(1).Length == 0 || data.Users.ContainsKey(Key(1))) return "false";
 					long.TryParse(Arg(4), out long av);
-					data.Users[Key(1)] = new User { Id = Key(1), Password = Key(2), Device = Arg(3), Avatar = av, Question = Arg(7), Answer = Key(8) };
+					data.Users[Key(1)] = new User { Id = Key(1), Password = Key(2), Avatar = av, Question = Arg(7), Answer = Key(8) };
 					return Save("true");
 				case "updateuser":
 					if (!data.Users.TryGetValue(Key(1), out u) || !long.TryParse(Arg(3), out av)) return "false";

@@ -306,7 +306,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (owner.destroyed || !owner.gameObject.activeInHierarchy)
 			{
-				Console.Error.WriteLine("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				Console.Error.WriteLine("StartCoroutine on inactive object " + owner.name + ": not started");
 				return null;
 			}
 			var c = new Coroutine { owner = owner };
@@ -355,7 +355,7 @@ namespace UnityEngine
 		internal static void InvokeLater(MonoBehaviour b, string name, float t)
 		{
 			MethodInfo m = Find(b.GetType(), name, 0);
-			if (m == null) Console.Error.WriteLine("Trying to Invoke method: " + b.GetType().Name + "." + name + " couldn't be called.");
+			if (m == null) Console.Error.WriteLine("Invoke: no parameterless " + b.GetType().Name + "." + name);
 			else invokes.Add((b, m, Time.now + t));
 		}
 
@@ -368,7 +368,7 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original, Vector3 pos, Quaternion rot, bool place)
 		{
-			GameObject src = original as GameObject ?? throw new ArgumentException("The Object you want to instantiate is null.");
+			GameObject src = original as GameObject ?? throw new ArgumentException("Instantiate: original is null");
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component from, Component to)>();
 			GameObject copy = CloneTree(src, map, pairs);

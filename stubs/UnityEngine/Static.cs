@@ -23,24 +23,19 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 	}
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
-	}
+	/// <summary>Only the languages the scripts and SmartLocalization tell apart.</summary>
+	public enum SystemLanguage { English, Turkish }
 
 	public static class Application
 	{
-		/// <summary>This machine's culture language; English when it has none of Unity's names.</summary>
+		/// <summary>This machine's culture language when it is one of SystemLanguage's names, else English.</summary>
 		public static SystemLanguage systemLanguage
 		{
 			get
 			{
 				CultureInfo c = CultureInfo.CurrentUICulture;
 				while (!c.IsNeutralCulture && !c.Equals(CultureInfo.InvariantCulture)) c = c.Parent;
-				return Enum.TryParse(c.EnglishName, out SystemLanguage l) && l != SystemLanguage.Unknown ? l : SystemLanguage.English;
+				return Enum.TryParse(c.EnglishName, out SystemLanguage l) ? l : SystemLanguage.English;
 			}
 		}
 		public static void Quit() => Engine.QuitRequested = true;

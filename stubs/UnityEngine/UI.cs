@@ -31,7 +31,7 @@ namespace UnityEngine.UI
 		public float fillAmount = 1;
 	}
 
-	public class Selectable : Behaviour { public bool interactable = true; }
+	public class Selectable : Behaviour { }
 
 	public class Button : Selectable { public UnityEvent onClick = new UnityEvent(); }
 
