@@ -227,8 +227,7 @@ abstract public class Gamer : MonoBehaviour, IListener
         {
             if (el[i] != null)
             {                
-                cardBehavior = el[i];  
-                StartCoroutine(cardBehavior.CardMove(new Vector3(masa.elPlaces[ofset, layer, 0], masa.elPlaces[ofset, layer, 1], 0), (PlayerNo == 0 && atilanCardSayisi == 3) ? 0.001f : masa.elAngles[ofset, layer], 10, 0f, 50 + i, (PlayerNo == 0) ? 0.5f : 0, EVENT_TYPE.NULL));
+                StartCoroutine(el[i].CardMove(new Vector3(masa.elPlaces[ofset, layer, 0], masa.elPlaces[ofset, layer, 1], 0), (PlayerNo == 0 && atilanCardSayisi == 3) ? 0.001f : masa.elAngles[ofset, layer], 10, 0f, 50 + i, (PlayerNo == 0) ? 0.5f : 0, EVENT_TYPE.NULL));
                 ++layer;
             }
         }

@@ -469,6 +469,29 @@ public class OnlineTests : PlayerTest
 	}
 
 	[Fact]
+	public void APishtiBelievedLeavesTheHandFaceUp()
+	{
+		var m = Seat(2, 1, 0, (47, 10), (46, 14), (43, 1))[0]; // the local player starts
+		var masa = Get<Masa>();
+		var me = (HumanGamer)masa.gamers[0];
+		void Tap(int card)
+		{
+			Until(() => me.slider.activeSelf);
+			Do("tap " + At(me.el.First(c => c != null && c.CardSayi == card).transform.position));
+		}
+		Tap(10);
+		Plays(m, (HumanGamer)masa.gamers[1], 1);
+		Tap(14); // a real pisti, claimed face down: he believes it
+		Until(() => masa.gamers[1].siraBende);
+		m.Rpc("BlofGuessed", "others", (byte)m.Actor, (byte)0, (byte)0, (byte)0);
+		Until(() => masa.masaDeck.Count == 0);
+		Plays(m, (HumanGamer)masa.gamers[1], 40);
+		Tap(45);
+		Runner.Run(1);
+		Assert.Equal("Cards4_5", me.el.Single(c => c != null).GetComponent<SpriteRenderer>().sprite.name);
+	}
+
+	[Fact]
 	public void ACaughtBluffCostsTheBluffersTeamOnce()
 	{
 		// Gamers: 0 master, 1 a, 2 the local player, 3 b; a starts. Seen from here: b and a are the other team.
