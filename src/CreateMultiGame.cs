@@ -74,7 +74,7 @@ public class CreateMultiGame : ScreenManager {
 			PhotonNetwork.ConnectUsingSettings(GameManager.Settings.VERSION.Substring(2,1));
 			PhotonNetwork.playerName=GameManager.Settings.UserId;
 		}
-		if (Input.GetKey (KeyCode.BackQuote) || Input.GetKey (KeyCode.Escape)) {
+		if (Input.GetKeyDown (KeyCode.BackQuote) || Input.GetKeyDown (KeyCode.Escape)) {
 			exit ();
 		}
 	}
@@ -168,6 +168,7 @@ public class CreateMultiGame : ScreenManager {
 			}
 		} catch (System.FormatException) {
 
+		} catch (System.OverflowException) {
 		}
 		if (scoreLimitValue != GameManager.Settings.scoreLimit) {
 			GameManager.Settings.scoreLimit = scoreLimitValue;

@@ -80,7 +80,7 @@ public class CreateSingleGame : ScreenManager
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape))
         {
             exit();
         }
@@ -197,6 +197,7 @@ public class CreateSingleGame : ScreenManager
             }
         }
         catch (System.FormatException) { }
+        catch (System.OverflowException) { }
 
         if (scoreLimitValue != GameManager.Settings.scoreLimit)
         {

@@ -49,7 +49,7 @@ public class CreateUser : ScreenManager
 	
 	// Update is called once per frame
 	void Update () {
-        if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape))
         {
             exit();
         }
@@ -97,7 +97,7 @@ public class CreateUser : ScreenManager
 
             Message.GetComponent<Text>().text = string.Empty;
             KumSaati.SetActive(true);
-            WWW www = SetUser(GameManager.WebUrl.CREATE_USER + userId + "/" + password + "/" + GameManager.Settings.deviceName + "/" + avatar + "/0/email/" + question + "/" + answer, onCompleteCreate);
+            WWW www = SetUser(GameManager.WebUrl.CREATE_USER + System.Uri.EscapeDataString(userId) + "/" + System.Uri.EscapeDataString(password) + "/" + System.Uri.EscapeDataString(GameManager.Settings.deviceName) + "/" + avatar + "/0/email/" + System.Uri.EscapeDataString(question) + "/" + System.Uri.EscapeDataString(answer), onCompleteCreate);
         } 
     }
 

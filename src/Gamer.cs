@@ -746,8 +746,11 @@ abstract public class Gamer : MonoBehaviour, IListener
                 if (GameManager.Settings.blofluMu && masa.masaDeck.Count == 1 && blofYapayimmi())
                 {
                     Puan = cokCikanKartiAt(); //elimdeki en çlk çıkan kartı at. 
-                    masa.BluffMode = true;
-                    this.BlofYaptimi = true;
+                    if (Puan != -1)
+                    {
+                        masa.BluffMode = true;
+                        this.BlofYaptimi = true;
+                    }
                 }
                 if (Puan == -1)
                 {

@@ -32,7 +32,7 @@ public class Lobby : ScreenManager {
 
 	private void Update()
 	{
-		if (Input.GetKey (KeyCode.BackQuote) || Input.GetKey (KeyCode.Escape)) {
+		if (Input.GetKeyDown (KeyCode.BackQuote) || Input.GetKeyDown (KeyCode.Escape)) {
 			exit ();
 		}
 	}

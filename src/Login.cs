@@ -56,7 +56,7 @@ public class Login : ScreenManager
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape))
         {
             exit();
         }
@@ -95,7 +95,7 @@ public class Login : ScreenManager
             Message.GetComponent<Text>().text = string.Empty;
         }
         KumSaati.SetActive(true);
-        WWW isOk = GetUsers1(GameManager.WebUrl.USER_GET + _UserId + "/" + _Password + "/1", onComplete);
+        WWW isOk = GetUsers1(GameManager.WebUrl.USER_GET + System.Uri.EscapeDataString(_UserId) + "/" + System.Uri.EscapeDataString(_Password) + "/1", onComplete);
 
     }
 

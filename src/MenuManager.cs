@@ -76,9 +76,7 @@ public class MenuManager : MonoBehaviour {
 			int currentActiveOnlines = PhotonNetwork.countOfPlayersInRooms;
 			ilan.transform.Find("ActiveOnlines").transform.Find("ActiveOnlineCount").GetComponent<Text>().text=currentActiveOnlines.ToString();
 		}
-		// GetKey is true on every frame the key is held, so exit can run repeatedly until the
-		// application quits.
-		if (Input.GetKey (KeyCode.BackQuote) || Input.GetKey (KeyCode.Escape)) {
+		if (Input.GetKeyDown (KeyCode.BackQuote) || Input.GetKeyDown (KeyCode.Escape)) {
 			
 			exit ();
 		}

@@ -169,7 +169,7 @@ public class MultiGameManager : MonoBehaviour, IListener {
 	
 	void Update() {
          
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape)) {
 			exit();
 		}
 
@@ -600,7 +600,7 @@ public class MultiGameManager : MonoBehaviour, IListener {
 		var system = GameManager.Settings.SYSTEM;
 		var version = GameManager.Settings.VERSION;
 		var mode = 2;
-		string url = GameManager.WebUrl.SCORE_SET + userId + "/" + name + "/" + country + "/" + avatar + "/" + elSayisi + "/" + winLose + "/" + pistiSayisi + "/" + doublePistiSayisi + "/" + money + "/" + rakip + "/" + system + "/" + version + "/" + mode;
+		string url = GameManager.WebUrl.SCORE_SET + Uri.EscapeDataString(userId) + "/" + Uri.EscapeDataString(name) + "/" + country + "/" + avatar + "/" + elSayisi + "/" + winLose + "/" + pistiSayisi + "/" + doublePistiSayisi + "/" + money + "/" + rakip + "/" + system + "/" + version + "/" + mode;
 
 
 
@@ -656,7 +656,7 @@ public class MultiGameManager : MonoBehaviour, IListener {
 
 	private IEnumerator getRatings() {
 		yield return new WaitForSeconds(0.1f);
-		var www = GetRating1(GameManager.WebUrl.RATING_GET + GameManager.Settings.UserId + "/1", onCompleteRatings);
+		var www = GetRating1(GameManager.WebUrl.RATING_GET + Uri.EscapeDataString(GameManager.Settings.UserId) + "/1", onCompleteRatings);
 	}
 	
 	public WWW GetRating1(string url, Action onCompleteRatings) {
@@ -757,7 +757,7 @@ public class MultiGameManager : MonoBehaviour, IListener {
 		string userId = GameManager.Settings.UserId;
 		var oyun = 1;
 		var icerik = _icerik.Replace(' ', '_').Replace('/', '_');
-		var url = GameManager.WebUrl.CREATE_MESSAGE + userId + "/" + icerik + "/" + GameManager.Settings.IP + "/" + oyun + "/" + GameManager.Settings.SYSTEM;
+		var url = GameManager.WebUrl.CREATE_MESSAGE + Uri.EscapeDataString(userId) + "/" + Uri.EscapeDataString(icerik) + "/" + GameManager.Settings.IP + "/" + oyun + "/" + GameManager.Settings.SYSTEM;
 		var www = PutTalk(url, onCompleteTalk);
 		
 		

@@ -60,7 +60,7 @@ public class MultiMenu : ScreenManager {
 
 	void Update () {
 
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape)) {
 			exit();
 		}
 

@@ -37,7 +37,7 @@ public class PasswordChange : ScreenManager {
 
 	void Update () {
 		
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape)) {
 			exit();
 		}	
 		
@@ -65,7 +65,7 @@ public class PasswordChange : ScreenManager {
 
 		Message.GetComponent<Text>().text = string.Empty;
 		KumSaati.SetActive(true);
-		WWW www = SetPassword(GameManager.WebUrl.PASSWORD_SET + userId + "/" + password + "/" + newPassword, onCompleteUpdate);
+		WWW www = SetPassword(GameManager.WebUrl.PASSWORD_SET + Uri.EscapeDataString(userId) + "/" + Uri.EscapeDataString(password) + "/" + Uri.EscapeDataString(newPassword), onCompleteUpdate);
 			
 	}
 	

@@ -43,7 +43,7 @@ public class PasswordRemember : ScreenManager {
 
 	void Update () {
 		
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape)) {
 			exit();
 		}	
 	}
@@ -56,7 +56,7 @@ public class PasswordRemember : ScreenManager {
 	void ReadQuestion() {
 
 		KumSaati.SetActive(true);
-		WWW www = GetQuestion(GameManager.WebUrl.QUESTION_GET + userId, onCompleteRead);
+		WWW www = GetQuestion(GameManager.WebUrl.QUESTION_GET + Uri.EscapeDataString(userId), onCompleteRead);
 		
 	}
 
@@ -115,7 +115,7 @@ public class PasswordRemember : ScreenManager {
 
 		Message.GetComponent<Text>().text = string.Empty;
 		KumSaati.SetActive(true);
-		WWW www = GetAnswer(GameManager.WebUrl.ANSWER_GET + userId + "/" + cevap, onCompleteSend);
+		WWW www = GetAnswer(GameManager.WebUrl.ANSWER_GET + Uri.EscapeDataString(userId) + "/" + Uri.EscapeDataString(cevap), onCompleteSend);
 		
 	}
 	

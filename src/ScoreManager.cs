@@ -37,7 +37,7 @@ public class ScoreManager : ScreenManager {
 	
 	void Update () {
 		
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape))
 		{
 			exit();
 		}

@@ -66,7 +66,7 @@ public class Settings : ScreenManager {
 
 	void Update () {
 
-		if (Input.GetKey(KeyCode.BackQuote) || Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Escape)) {
 			exit();
 		}
 	}

@@ -74,7 +74,7 @@ public class SingleGameManager : MonoBehaviour,IListener {
 
 	void Update () {
 		// Escape key on Android or `
-		if (Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.BackQuote))
+		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.BackQuote))
 		{
 			exit();
 		}
@@ -219,7 +219,7 @@ public class SingleGameManager : MonoBehaviour,IListener {
 		int system = GameManager.Settings.SYSTEM;
 		string version = GameManager.Settings.VERSION;
 		int mode = 1;
-		string url = GameManager.WebUrl.SCORE_SET + userId + "/" + userName + "/" + country + "/" + avatar + "/" + elSayisi + "/" + winLose + "/" + pistiSayisi + "/" + doublePistiSayisi + "/" +  money + "/" +  rakip + "/" + system + "/" + version + "/" + mode;
+		string url = GameManager.WebUrl.SCORE_SET + System.Uri.EscapeDataString(userId) + "/" + System.Uri.EscapeDataString(userName) + "/" + country + "/" + avatar + "/" + elSayisi + "/" + winLose + "/" + pistiSayisi + "/" + doublePistiSayisi + "/" +  money + "/" +  rakip + "/" + system + "/" + version + "/" + mode;
 
 		KumSaati.SetActive (true);
 		PutScore1 (url, onComplete);
@@ -228,7 +228,7 @@ public class SingleGameManager : MonoBehaviour,IListener {
 	}
 
 	void getScore(){
-		GetScore (GameManager.WebUrl.SCORE_GET + GameManager.Settings.UserId, onCompleteScore);
+		GetScore (GameManager.WebUrl.SCORE_GET + System.Uri.EscapeDataString(GameManager.Settings.UserId), onCompleteScore);
 
 	}
 
@@ -305,7 +305,7 @@ public class SingleGameManager : MonoBehaviour,IListener {
 
 	IEnumerator getRatings () {
 		yield return new WaitForSeconds (.1f);
-		GetRating1 (GameManager.WebUrl.RATING_GET + GameManager.Settings.UserId + "/1", onCompleteRatings);
+		GetRating1 (GameManager.WebUrl.RATING_GET + System.Uri.EscapeDataString(GameManager.Settings.UserId) + "/1", onCompleteRatings);
 	}
 
 	public WWW GetRating1(string url, System.Action onCompleteRatings) {

@@ -62,6 +62,7 @@ public class UserUpdate : ScreenManager {
 		UserId.GetComponent<Text> ().text = GameManager.Settings.UserId;
 		Avatar.GetComponent<Image> ().sprite = Gamer.SpriteSec (GameManager.Settings.Avatar);
 		avatar = GameManager.Settings.Avatar;
+		oldAvatar = avatar;
 		KumSaati.SetActive (true);
 		StartCoroutine (userSetup ());
 
@@ -69,7 +70,7 @@ public class UserUpdate : ScreenManager {
 
 	void Update () {
 		// Escape key on Android or `
-		if (Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.BackQuote))
+		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.BackQuote))
 		{
 			exit();
 		}
@@ -102,7 +103,7 @@ public class UserUpdate : ScreenManager {
 	}
 
 	void LoginToUser(){
-		GetUsers1(GameManager.WebUrl.USER_GET + GameManager.Settings.UserId + "/xxx/2" , onComplete);
+		GetUsers1(GameManager.WebUrl.USER_GET + System.Uri.EscapeDataString(GameManager.Settings.UserId) + "/xxx/2" , onComplete);
 	}
 
 	public WWW GetUsers1(string url, System.Action onComplete) {
@@ -117,6 +118,9 @@ public class UserUpdate : ScreenManager {
 		if (www.error == null) {
 			result = www.text;
 			onComplete();
+		} else {
+			KumSaati.SetActive (false);
+			Message.GetComponent<Text> ().text = languageManager.GetTextValue ("System1");
 		}
 	}
 
@@ -161,7 +165,7 @@ public class UserUpdate : ScreenManager {
 	}
 
     void getScores(){
-		GetScore1 (GameManager.WebUrl.SCORE_GET + GameManager.Settings.UserId, onCompleteScores);
+		GetScore1 (GameManager.WebUrl.SCORE_GET + System.Uri.EscapeDataString(GameManager.Settings.UserId), onCompleteScores);
 
 	}
 
@@ -206,7 +210,7 @@ public class UserUpdate : ScreenManager {
 	}
 
 	void getRatings(){
-		GetRating1 (GameManager.WebUrl.RATING_GET + GameManager.Settings.UserId + "/1", onCompleteRatings);
+		GetRating1 (GameManager.WebUrl.RATING_GET + System.Uri.EscapeDataString(GameManager.Settings.UserId) + "/1", onCompleteRatings);
 	}
 
 	public WWW GetRating1(string url, System.Action onCompleteRatings) {
@@ -256,7 +260,7 @@ public class UserUpdate : ScreenManager {
 	}
 
 	void UpdateUser(){
-		PutUser1 (GameManager.WebUrl.USER_PUT + GameManager.Settings.UserId + "/xxx/" + avatar + "/1/mail", onCompleteUpdate);
+		PutUser1 (GameManager.WebUrl.USER_PUT + System.Uri.EscapeDataString(GameManager.Settings.UserId) + "/xxx/" + avatar + "/1/mail", onCompleteUpdate);
 	}
 
 	public WWW PutUser1(string url,System.Action onCompleteUpdate) {

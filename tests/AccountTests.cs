@@ -121,6 +121,38 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
+	public void HoldingEscapeOnTheProfileGoesBackOneScreen()
+	{
+		Api("createuser/bob/pw1/dev/2/0/email/q/a");
+		LoggedIn("bob");
+		ToAccount(7);
+		Until(() => Pic("AvatarImage") == Gamer.SpriteSec(2));
+		Do("click AvatarButton7");
+		// The key stays down until the new avatar is saved and the setup screen is up, and one frame more.
+		Until(() => { Do("key Escape"); return Scene != 7; });
+		Assert.Equal(1, Scene);
+	}
+
+	[Fact]
+	public void ReservedCharactersReachTheServerAsTyped()
+	{
+		ToAccount(6);
+		Do("click CreateButton", "wait 0.1", "type UserIdInputField a?b", "type PasswordInputField p#1",
+			"type QuestionInputField q%", "type AnswerInputField r?x", "click CreateButton");
+		Until(() => Txt("OfflineText") == "0 (offline)");
+		Assert.Equal(("a?b", ""), (Txt("UserIdText"), Msg()));
+		Assert.Contains("\"message\":\"\"", Api("getuser/a%3Fb/p%231/1"));
+		Do("click SifreButton", "wait 0.1", "type PasswordInputField p#1", "type NewPassword n/2", "click UpdateButton");
+		Until(() => Scene == 7 && Get<UserUpdate>() != null);
+		Do("click UserButton", "wait 0.1", "type PasswordInputField n/2?", "click LoginButton");
+		Until(() => Msg() == L("LoginUserMessage6"));
+		Do("click ForgotButton", "wait 0.1");
+		Until(() => Txt("SoruText") == "q%");
+		Do("type CevapInputField r?x", "click SendButton");
+		Until(() => Txt("PasswordText") == "n/2");
+	}
+
+	[Fact]
 	public void Job14_PasswordReminderShowsTheQuestionThenThePassword()
 	{
 		Api("createuser/bob/secret/dev/0/0/email/first_pet/rex");
@@ -265,6 +297,7 @@ public class AccountTests : PlayerTest
 
 		LoggedIn("bob");
 		ToAccount(7);
+		Until(() => Msg() == L("System1") && Txt("KumSaati") == null);
 		Do("click SifreButton", "wait 0.1", "type PasswordInputField a", "type NewPassword b", "click UpdateButton");
 		Until(() => Msg() == L("System1"));
 	}

@@ -119,6 +119,7 @@ public class SingleGameTests : PlayerTest
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + web.Port);
 		UnityEngine.Random.InitState(12);
 		ToSetup();
+		GameManager.Settings.deviceName = "Pixel#7";    // the name the score is sent under
 		Do("toggle BlofToggle", "click Award", "wait 0.1", "toggle HelpToggle", "click GameButton", "wait 0.05");
 		var masa = Get<Masa>();
 		var game = Get<SingleGameManager>();

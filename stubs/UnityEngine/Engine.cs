@@ -33,7 +33,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in all) Kill(g, false);
 			all.Clear(); behaviours.Clear(); colliders.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear();
-			keys.Clear(); Input.held.Clear(); Input.mousePosition = Vector3.zero;
+			keys.Clear(); Input.held.Clear(); Input.heldBefore.Clear(); Input.mousePosition = Vector3.zero;
 			Time.now = 0; Time.deltaTime = 0; fixedAcc = 0; frame = 0;
 			pendingScene = -1; building = false; anyDestroyed = false; QuitRequested = false;
 			BetweenFrames = null;
@@ -112,6 +112,8 @@ namespace UnityEngine
 				finally { building = false; }
 				for (int i = 0; i < behaviours.Count; i++) Wake(behaviours[i]);
 			}
+			Input.heldBefore.Clear();
+			Input.heldBefore.UnionWith(Input.held);
 			Input.held.Clear();
 			if (anyDestroyed)
 			{

@@ -18,8 +18,9 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-		public static bool GetKey(KeyCode k) => held.Contains(k);
+		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldBefore = new HashSet<KeyCode>();
+		/// <summary>True in the frame the key is pressed, not in the next ones while it is held.</summary>
+		public static bool GetKeyDown(KeyCode k) => held.Contains(k) && !heldBefore.Contains(k);
 		public static Vector3 mousePosition { get; internal set; }
 	}
 
