@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3: accounts and score tables (jobs 9-14 and the main menu's leaders), driven through the console
-// player's commands against the web service stand-in started here on a loopback port.
+// Accounts and score tables (and the main menu's leaders), driven through the console player's commands
+// against the web service stand-in started here on a loopback port.
 public class AccountTests : PlayerTest
 {
 	readonly WebService web = WebService.Start(0);
@@ -49,7 +49,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job11_CreateUserMakesTheAccountAndOpensTheProfile()
+	public void CreateUserMakesTheAccountAndOpensTheProfile()
 	{
 		ToAccount(6);
 		Do("click CreateButton", "wait 0.1", "type UserIdInputField ali veli", "type PasswordInputField pw 1",
@@ -65,7 +65,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job10_LoginStoresTheUserAndReturns()
+	public void LoginStoresTheUserAndReturns()
 	{
 		Api("createuser/bob/pw1/dev/4/0/email/q/a");
 		ToAccount(6);
@@ -76,7 +76,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job12_ProfileShowsScoresAndRatingsAndKeepsANewAvatar()
+	public void ProfileShowsScoresAndRatingsAndKeepsANewAvatar()
 	{
 		Api("createuser/bob/pw1/dev/2/0/email/q/a");
 		Score("bob", "Bob", 1, 1, 4, 1);    // offline 14
@@ -107,7 +107,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job13_PasswordChangeTakesTheNewPassword()
+	public void PasswordChangeTakesTheNewPassword()
 	{
 		Api("createuser/bob/old/dev/0/0/email/q/a");
 		LoggedIn("bob");
@@ -153,7 +153,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job14_PasswordReminderShowsTheQuestionThenThePassword()
+	public void PasswordReminderShowsTheQuestionThenThePassword()
 	{
 		Api("createuser/bob/secret/dev/0/0/email/first_pet/rex");
 		ToAccount(6);
@@ -165,7 +165,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job9_ScoreTableListsTheModesWithTheOwnLineInBlue()
+	public void ScoreTableListsTheModesWithTheOwnLineInBlue()
 	{
 		Score("bob", "Bob", 2, 1, 4, 1);
 		Score("averyveryverylongid123", "Carol", 3, 1, 0, 1);
@@ -198,7 +198,7 @@ public class AccountTests : PlayerTest
 	}
 
 	[Fact]
-	public void Job1_MainMenuShowsTheLeaders()
+	public void MainMenuShowsTheLeaders()
 	{
 		Api("createuser/bob/pw/dev/5/0/email/q/a");
 		Score("bob", "Bob", 2, 1, 4, 1);

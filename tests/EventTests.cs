@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 2, job 15 (the ad events) and the EventManager's rules the game rests on.
+// The ad events and the EventManager's rules the game rests on.
 public class EventTests : PlayerTest
 {
 	class Probe : MonoBehaviour, IListener

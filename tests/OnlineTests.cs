@@ -12,8 +12,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: the online menu (job 5), room creation (job 6), the lobby (job 7), the online game (job 8) and the
-// main menu's online counts (job 1), with the room server and the web service started here on loopback ports.
+// The online menu, room creation, the lobby, the online game and the main menu's online counts, with the room
+// server and the web service started here on loopback ports.
 // The local player is driven through the console player's commands; the other players are Peers: plain clients
 // of the room server that send and receive what the other players' games would (the same RPCs, same arguments).
 public class OnlineTests : PlayerTest

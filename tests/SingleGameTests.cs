@@ -7,7 +7,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: the single-game setup (job 3) and the single game (job 4) as the player builds scenes 1 and 5, and the
+// The single-game setup and the single game as the player builds scenes 1 and 5, and the
 // rules the game rests on (deck, the computer's choice, pişti and bluff scoring, end of a deal, teams).
 public class SingleGameTests : PlayerTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 2: the main menu (job 1) and settings (job 2), driven through the console player's commands.
+// The main menu and settings, driven through the console player's commands.
 public class StartTests : PlayerTest
 {
 	[Fact]
