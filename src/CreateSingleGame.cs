@@ -88,7 +88,7 @@ public class CreateSingleGame : ScreenManager
 
     public void exit()
     {
-        GameManager.Instance.Scene = 0;
+        GameManager.Instance.Scene = SCENES.INTRO;
         GameManager.Instance.changeScene();
     }
 

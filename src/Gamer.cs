@@ -72,7 +72,7 @@ abstract public class Gamer : MonoBehaviour, IListener
         blof.SetActive(false);
         // Scene 0 plays slower, with a small random spin; other scenes throw fast with a 10-degree
         // spin.
-        if (GameManager.Instance.Scene == 0)
+        if (GameManager.Instance.Scene == SCENES.INTRO)
         {
             AtVelocity = 2f;
             rotationInc = UnityEngine.Random.Range(0, 2) == 0 ? 0.5f : -0.5f;
@@ -124,7 +124,7 @@ abstract public class Gamer : MonoBehaviour, IListener
             el[at].gameObject.GetComponent<BoxCollider2D>().enabled = false;
         }
 
-        if (GameManager.Instance.Scene == 0)
+        if (GameManager.Instance.Scene == SCENES.INTRO)
         {
             el[at].GetComponent<SpriteRenderer>().enabled = true;
         }
@@ -167,7 +167,7 @@ abstract public class Gamer : MonoBehaviour, IListener
             // is poont?
             if ((cardBehavior.CardSayi % 13) == (cardObj1.CardSayi % 13) || masa.BluffMode)
             {               
-                if (GameManager.Instance.Scene != 0)
+                if (GameManager.Instance.Scene != SCENES.INTRO)
                 {
                     Laugh();
                 }                
@@ -189,7 +189,7 @@ abstract public class Gamer : MonoBehaviour, IListener
         int ofset = (masa.oyuncuSayisi == 2 && PlayerNo == 1) ? 2 : PlayerNo;
 
         float sign = 0;
-        if (GameManager.Instance.Scene != 0)
+        if (GameManager.Instance.Scene != SCENES.INTRO)
         {
             Quaternion rot = el[at].gameObject.transform.localRotation;
             // The spin direction follows the sign of the card's current tilt, so it turns back
@@ -257,7 +257,7 @@ abstract public class Gamer : MonoBehaviour, IListener
             // In the first collection of the game, the bottom three cards are shown face up to the
             // collecting side, and their ranks are counted for that side only (players 0 and 2 or
             // 1 and 3).
-            if (GameManager.Instance.Scene != 0 && !masa.ilkKartlarAlindimi && masa.masaDeck.Count < 3)
+            if (GameManager.Instance.Scene != SCENES.INTRO && !masa.ilkKartlarAlindimi && masa.masaDeck.Count < 3)
             {
                 int kartSekli = cardObj1.CardSayi % 13;
                 if (PlayerNo == 0 || (masa.oyuncuSayisi == 4 && PlayerNo == 2))
@@ -307,7 +307,7 @@ abstract public class Gamer : MonoBehaviour, IListener
                 }
             }
 
-            if (GameManager.Instance.Scene != 0)
+            if (GameManager.Instance.Scene != SCENES.INTRO)
             {
                 masa.PuanTopla(cardObj1, PlayerNo);
             }

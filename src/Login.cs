@@ -64,7 +64,7 @@ public class Login : ScreenManager
 
     public void exit()
     {
-        GameManager.Instance.Scene = 0;
+        GameManager.Instance.Scene = SCENES.INTRO;
         GameManager.Instance.changeScene();
     }
 

@@ -143,7 +143,7 @@ public class Masa : MonoBehaviour, IListener
 
         // The demo lays the table cards out slowly and deals hands with no stagger. The other
         // scenes stagger both steps by 0.2 seconds.
-        if (GameManager.Instance.Scene == 0)
+        if (GameManager.Instance.Scene == SCENES.INTRO)
         {
             waitIncrement = 0.6F;
             dagitimIncrement = 0;
@@ -157,7 +157,7 @@ public class Masa : MonoBehaviour, IListener
         switch (GameManager.Instance.Scene)
         {
             
-            case 0: //Android GameController
+            case SCENES.INTRO: //Android GameController
                 isMultiplayer = false;
                 oyuncuSayisi = 4;
                 createDemoGamers();
@@ -267,7 +267,7 @@ public class Masa : MonoBehaviour, IListener
 
 						cardBehavior.transparent = transparent;
 						cardBehavior.isBig = true;
-                        if (GameManager.Instance.Scene != 0)
+                        if (GameManager.Instance.Scene != SCENES.INTRO)
                         {
                             cardBehavior.punch = 3;
                         }
@@ -275,7 +275,7 @@ public class Masa : MonoBehaviour, IListener
 						
 						// In the demo the tilt is always 1. Elsewhere it is 1..4, and it also sets
 						// the direction of the card's spin.
-						int newDirection = UnityEngine.Random.Range(1, GameManager.Instance.Scene == 0 ? 2: 5 );
+						int newDirection = UnityEngine.Random.Range(1, GameManager.Instance.Scene == SCENES.INTRO ? 2: 5 );
                         float maxAngle = newDirection / 10F;
 
                         StartCoroutine (cardBehavior.CardMove(masaDeckPosition , 0 , atVelocity, direction*newDirection, masaLayer++, cardBeklemeZamani, EVENT_TYPE.CARD_OK));
@@ -312,7 +312,7 @@ public class Masa : MonoBehaviour, IListener
 							gamers[Sira].el[j] = cardBehavior;
 							int cardSayi = cardBehavior.CardSayi%13;
 							gamers[Sira].CardIzle[cardSayi]++;
-							card.GetComponent<SpriteRenderer>().sortingLayerName = GameManager.Instance.Scene == 0 ? "Default" : "Foreground";
+							card.GetComponent<SpriteRenderer>().sortingLayerName = GameManager.Instance.Scene == SCENES.INTRO ? "Default" : "Foreground";
 							cardBeklemeZamani += dagitimIncrement;
 							int elNo = sira;
 							// With two players the second seat sits opposite, so it uses the top
@@ -321,18 +321,18 @@ public class Masa : MonoBehaviour, IListener
 								elNo = 2;
 
 							cardBehavior.isBig = false;
-                            if (GameManager.Instance.Scene != 0)
+                            if (GameManager.Instance.Scene != SCENES.INTRO)
                             {
                                 cardBehavior.punch = 3;
                             }
-                            if (GameManager.Instance.Scene != 0 && gamers[Sira].PlayerNo == 0)
+                            if (GameManager.Instance.Scene != SCENES.INTRO && gamers[Sira].PlayerNo == 0)
                             {
                                 cardBehavior.cardAc = true;
                                 cardBehavior.transparent = transparent;
                                 cardBehavior.isBig = true;
                             }
 							
-							if(GameManager.Instance.Scene != 0){
+							if(GameManager.Instance.Scene != SCENES.INTRO){
 								StartCoroutine (cardBehavior.CardMove(new Vector3(elPlaces[elNo,j,0],elPlaces[elNo,j,1], 0), elAngles[elNo,j], DagitVelocity, 0, 50+j, cardBeklemeZamani, EVENT_TYPE.GAMER_CARD_ALDIM));
 							}
 							else

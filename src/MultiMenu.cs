@@ -69,7 +69,7 @@ public class MultiMenu : ScreenManager {
 	public void exit() {
 
 
-		GameManager.Instance.Scene = 0;
+		GameManager.Instance.Scene = SCENES.INTRO;
 		GameManager.Instance.changeScene();
 		
 	}

@@ -44,7 +44,7 @@ public class PasswordChange : ScreenManager {
 	}
 	
 	public void exit() {
-		GameManager.Instance.Scene = 0;
+		GameManager.Instance.Scene = SCENES.INTRO;
 		GameManager.Instance.changeScene();
 	}
 

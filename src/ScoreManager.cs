@@ -47,7 +47,7 @@ public class ScoreManager : ScreenManager {
 	public void exit() {
 
 		
-		GameManager.Instance.Scene=0;
+		GameManager.Instance.Scene=SCENES.INTRO;
 		GameManager.Instance.changeScene();
 		
 		

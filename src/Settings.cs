@@ -81,7 +81,7 @@ public class Settings : ScreenManager {
 		PlayerPrefs.SetInt("Deste", GameManager.Settings.Deste);
 		PlayerPrefs.Save();
 		
-		GameManager.Instance.Scene = 0;
+		GameManager.Instance.Scene = SCENES.INTRO;
 		GameManager.Instance.changeScene();
 		
 	}

@@ -350,7 +350,7 @@ public class SingleGameManager : MonoBehaviour,IListener {
 
 	public void OnPauseOKEvent () {
 		GameManager.Instance.Pause = false;
-		GameManager.Instance.Scene = 0;
+		GameManager.Instance.Scene = SCENES.INTRO;
 		GameManager.Instance.changeScene ();
 	}
 
