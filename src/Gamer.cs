@@ -413,7 +413,7 @@ abstract public class Gamer : MonoBehaviour, IListener
             // one, and slots run out after four.
             if (kartlariTopla == false || synKartAttim == true)
             {
-                AlamadigiCard = (int)cardObj1.CardSayi;
+                AlamadigiCard = cardObj1.CardSayi;
                 //computer tarafından alındı
                 alamadigiCards[alamamaCount += 1] = AlamadigiCard;
             }
@@ -647,7 +647,7 @@ abstract public class Gamer : MonoBehaviour, IListener
 
         if (gmr.AlamadigiCard != -1)
         {
-            int AlamadigiCardSekli = (int)gmr.AlamadigiCard % 13;
+            int AlamadigiCardSekli = gmr.AlamadigiCard % 13;
             Card cardObj2;
 
             //alamadıgım var mı?

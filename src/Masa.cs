@@ -186,7 +186,7 @@ public class Masa : MonoBehaviour, IListener
                 thisGamer = createGamer(0, (byte)GameManager.Settings.Avatar, userId.Length>12 ? GameManager.Settings.deviceName : userId, (byte)GameManager.Settings.SYSTEM);
                 gamers = new Gamer[4];
 
-                gamers[0] = thisGamer.GetComponent<HumanGamer>() as Gamer;
+                gamers[0] = thisGamer.GetComponent<HumanGamer>();
                 DagitVelocity = 10;
                 atVelocity = 5;
                 big = false;
@@ -599,14 +599,12 @@ public class Masa : MonoBehaviour, IListener
             if (po < 0)
                 po = oyuncuSayisi + po;
 
-            int pos = po;
-
             // Each seat is created only once, so a repeated setup message for the same player is
             // ignored.
             if (gamers[po] == null)
             {
 
-                GameObject newGamer = createGamer((byte)(pos), _avatar, _userId, _system);
+                GameObject newGamer = createGamer((byte)po, _avatar, _userId, _system);
                 if (GameManager.Settings.talk)
                     newGamer.AddComponent<BoxCollider2D>();
                 

@@ -139,7 +139,7 @@ public class ScoreManager : ScreenManager {
 					}
 				}
 				
-				GameObject t = Instantiate(ScoreEntry) as GameObject;
+				GameObject t = Instantiate(ScoreEntry);
 				t.transform.SetParent(transform,false);				
 				
 				t.transform.Find("No").GetComponent<Text>().text = (++i).ToString();

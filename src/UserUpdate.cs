@@ -145,15 +145,15 @@ public class UserUpdate : ScreenManager {
 					userId = userId.Substring(0,12);
 				}
 				long avatar =  (dict["Avatar"] != null) ? (long)dict["Avatar"] : 0;
-				int sex = (int)avatar;
+				int avatarIndex = (int)avatar;
 
 				GameManager.Settings.UserId = userId;
 				PlayerPrefs.SetString ("UserId",userId);
-				oldAvatar = sex;
-				this.avatar = sex;
-				GameManager.Settings.Avatar = sex;
-				Avatar.GetComponent<Image> ().sprite = Gamer.SpriteSec (sex);
-				PlayerPrefs.SetInt ("Avatar",sex);
+				oldAvatar = avatarIndex;
+				this.avatar = avatarIndex;
+				GameManager.Settings.Avatar = avatarIndex;
+				Avatar.GetComponent<Image> ().sprite = Gamer.SpriteSec (avatarIndex);
+				PlayerPrefs.SetInt ("Avatar",avatarIndex);
 
 			} else {
 				Message.GetComponent<Text> ().text = languageManager.GetTextValue ("LoginUserMessage4"); 
